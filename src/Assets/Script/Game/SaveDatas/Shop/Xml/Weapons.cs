@@ -1,0 +1,93 @@
+using System.Xml.Serialization;
+using System.Collections.Generic;
+using Calretro.Game.Units.Player.Guns;
+
+namespace Calretro.Game.SaveDatas.Shop.Xml
+{
+	public class Weapons
+	{
+		[XmlElement("gun")]
+		public List<Gun> guns;
+		
+		[XmlIgnore]
+		public LinkedList<int> actives
+		{
+			get
+			{
+				var i = new LinkedList<int>();
+				
+				int gId = 0;
+				foreach(var g in guns)
+				{
+					gId = GunIndedByName(g.name);
+					if (gId > 0)
+						i.AddLast(gId);
+					else
+						UnityEngine.Debug.LogError(string.Format("error active guns index: {0}", g.name));
+				}
+				
+				return i;
+			}
+		}
+		
+		[XmlIgnore]
+		public LinkedList<string> activesByName
+		{
+			get
+			{
+				var i = new LinkedList<string>();
+				
+				foreach(var g in guns)
+					i.AddLast(g.name);
+				
+				return i;
+			}
+		}
+		
+		[XmlIgnore]
+		public LinkedList<Gun> activesGuns
+		{
+			get
+			{
+				var i = new LinkedList<Gun>();
+				
+				foreach(var g in guns)
+					i.AddLast(g);
+				
+				return i;
+			}
+		}
+		
+		public static int GunIndedByName(string name)
+		{
+			if (name == null || name.Length < 1)
+				return 0;
+			
+			if (name == GunsList.heavy.ToString() || name == "heavy_gun")
+				return 1;
+			
+			if (name == GunsList.laser.ToString() || name == "laser_gun")
+				return 2;
+			
+			if (name == GunsList.mini.ToString() || name == "minigun_gun")
+				return 3;
+			
+			if (name == GunsList.mortal.ToString() || name == "mortar_gun")
+				return 4;
+			
+			if (name == GunsList.rocket.ToString() || name == "rocket_gun")
+				return 5;
+			
+			if (name == GunsList.shoot.ToString() || name == "shoot_gun")
+				return 6;
+			
+			if (name == GunsList.uzi.ToString() || name == "uzi_gun")
+				return 7;
+			
+			if (name == GunsList.blaster.ToString() || name == "blaster_gun")
+				return 8;
+			
+			return 0;
+		}
+	}
+}

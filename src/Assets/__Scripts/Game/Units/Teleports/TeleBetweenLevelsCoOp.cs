@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Calretro.Game.Units.Teleports {
+	public class TeleBetweenLevelsCoOp : TeleBetweenLevels {
+		protected override IEnumerator<bool> StExitAndLoadNextLevel() {
+			TeleBtwQuietCoOpStarter.OnDestroyStarter();
+			Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>
+				.instance.SetMultiLevel(nextSceneName);
+			Fx.FxLoaderView.LoadScene(nextSceneName);
+			while (true) { yield return true; }
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Calretro.Game.Behavior
+{
+    public enum ReturnCode
+    {
+        Failure,
+        Success,
+        Running
+    }
+}

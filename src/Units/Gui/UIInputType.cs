@@ -1,0 +1,13 @@
+namespace Calretro.Game.Gui
+{
+    public enum UIInputType
+    {
+        shoot,
+        jump,
+        throwGun,
+        up,
+        down,
+        left,
+        right
+    }
+}

@@ -1,0 +1,10 @@
+namespace Calretro.Game.Hit
+{
+    public enum HitType
+    {
+        Standard,
+        Explosion,
+        Fire,
+        Deathtouch
+    }
+}

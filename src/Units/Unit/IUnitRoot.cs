@@ -1,0 +1,8 @@
+namespace Calretro.Game.Unit
+{
+    public interface IUnitRoot
+    {
+        bool IsActive { get; }
+        void OnResurrection();
+    }
+}
