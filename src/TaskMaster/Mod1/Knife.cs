@@ -9,7 +9,6 @@ using Calretro.Game.State;
 using Calretro.Game.Fx;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Singleton;
-using Calretro.Game.Unlocks;
 
 using StabState = Calretro.Game.State.States.StateMethod;
 

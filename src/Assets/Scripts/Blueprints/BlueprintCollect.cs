@@ -54,9 +54,9 @@ namespace Calretro.Game.Blueprint
 
 		private IEnumerator ShowCatchEfekt()
 		{
-			var go = PoolManager.Instance.Pull<GameObject>(catchEffect, tme.position, Quaternion.identity);
+			var go = PoolManager.Instance.Pull(catchEffect, tme.position, Quaternion.identity);
 			yield return new WaitForSeconds(effectTime);
-			PoolManager.Instance.Push<GameObject>(go);
+			PoolManager.Instance.Push(go);
 		}
 	}
 }

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Map.Xml;
-using Calretro.Game.HUD;
 
 namespace Calretro.Game.Blueprint
 {

@@ -2,11 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using Calretro.Game.HUD;
 using Calretro.Game.Singleton;
 using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Map.Xml;
-using Calretro.Game.Unit.UnitBase;
 using Calretro.Game.Units.Player;
 
 namespace Calretro.Game.Blueprint

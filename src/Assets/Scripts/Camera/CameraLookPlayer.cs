@@ -6,7 +6,7 @@ using Calretro.Game;
 using Calretro.Game.ZoneLimit;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units.Player;
-using Calretro.Game.Unit.UnitBase;
+using SideDirect = Calretro.Game.Unit.UnitBase.SideDirect;
 
 namespace Calretro.Game.Camera
 {

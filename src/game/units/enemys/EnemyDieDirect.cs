@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Calretro.Game.Hit;
-using Calretro.Game.MapWorld;
 
 namespace Calretro.Game.Units.Enemys
 {
@@ -73,7 +72,7 @@ namespace Calretro.Game.Units.Enemys
 
         public override void DestroyMe()
         {
-            if (hitMsg.Hit == HitType.Normal)
+            if (hitMsg.Hit == HitType.Standard)
             {
                 // Wywołanie prefab "wybuchającego" targetu
                 if (diePrefabNormal != null)

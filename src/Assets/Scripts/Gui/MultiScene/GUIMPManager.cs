@@ -1,7 +1,6 @@
 using UnityEngine;
 using Calretro.Game.Singleton;
 using Calretro.Game.Fx;
-using Calretro.Game.SaveDatas.Market;
 using Calretro.Game.Gui.MultiScene.Winner;
 using System;
 using System.Collections.Generic;

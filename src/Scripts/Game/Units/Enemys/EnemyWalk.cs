@@ -1,7 +1,6 @@
 using UnityEngine;
 using Calretro.Game.Anim;
 using Calretro.Game.Unit;
-using Calretro.Game.Util;
 
 namespace Calretro.Game.Units.Enemys
 {

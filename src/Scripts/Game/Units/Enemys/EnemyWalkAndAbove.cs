@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Calretro.Game.Util;
 using Calretro.Game.Behavior;
 
 namespace Calretro.Game.Units.Enemys

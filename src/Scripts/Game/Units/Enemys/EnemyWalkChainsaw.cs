@@ -1,5 +1,4 @@
 using UnityEngine;
-using Calretro.Game.Util;
 using Calretro.Game.Behavior;
 
 namespace Calretro.Game.Units.Enemys

@@ -60,7 +60,7 @@ namespace Calretro.Game.Units.Enemys
 
         public override void DestroyMe()
         {
-            if(hitMsg.Hit == HitType.None) hitMsg.SetSpeed(Direction);
+            if(hitMsg.Hit == HitType.Standard) hitMsg.SetSpeed(Direction);
             base.DestroyMe();
         }
         #endregion

@@ -58,7 +58,7 @@ namespace Calretro.Game.Gui.CoOp
 
         public void Start()
         {
-            this.allSelects = this.transform.FindChild("scrolled").ToList<CoOpLevelSelect>().OrderBy(u => u.name).ToList();
+            this.allSelects = Utils.ToList<CoOpLevelSelect>(this.transform.FindChild("scrolled")).OrderBy(u => u.name).ToList();
             this.menu = this.transform.parent.parent.GetComponent<Menu>();
             this.players = this.transform.parent.FindChild("Players").GetComponent<CoOpPlayers>();
             this.state = new States(this.StSleep);

@@ -54,7 +54,7 @@ namespace Calretro.Game.Gui.CoOp
 
         public void Awake()
         {
-            this.imgs = this.transform.ToList().Where(t => Regex.IsMatch(t.name, @"[0-9]+")).ToList();
+            this.imgs = Utils.ToList(this.transform).Where(t => Regex.IsMatch(t.name, @"[0-9]+")).ToList();
             this.state = new States(this.StIdle);
         }
 

@@ -58,7 +58,7 @@ namespace Calretro.Game.Gui.CoOp
 
         public void Awake()
         {
-            this.players = this.transform.ToList<CoOpPlayerSelected>().OrderBy(u => u.name).ToList();
+            this.players = Utils.ToList<CoOpPlayerSelected>(this.transform).OrderBy(u => u.name).ToList();
             this.menu = this.transform.parent.parent.GetComponent<Menu>();
             this.state = new States(this.StSleep);
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Calretro.Game.Res;
 using Calretro.Game.Unit;
 using Calretro.Game.Anim;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Calretro.Game.Sound;
 using Calretro.Game.Inputs;
 using Calretro.Game.Singleton;
-using Calretro.Game.Custom.Event;
-using Calretro.Game.Custom.Delay;
 
 namespace Calretro.Game.Units.Enemys
 {
@@ -48,7 +46,7 @@ namespace Calretro.Game.Units.Enemys
 			{
 				AudioEnemy audio = list[ Utils.RandomRange(0, list.Count - 1)];
 				audioSource.pitch = Utils.RandomRange(audio.pinchMin, audio.pinchMax);
-				audioSource.PlayOneShot(audio.clip, SingleDontDestroy<MusicSound.Preferency>.instance.volumeFX);
+				audioSource.PlayOneShot(audio.clip, SingleDontDestroy<Inputs.MusicSound.Preferency>.instance.volumeFX);
 			}
 		}
 	}

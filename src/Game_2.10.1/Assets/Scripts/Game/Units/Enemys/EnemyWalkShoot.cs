@@ -7,7 +7,6 @@ using Calretro.Game.State;
 using Calretro.Game.Units.Enemys;
 using Calretro.Game.SaveDatas.Shop;
 using Calretro.Game.Hit;
-using Calretro.Game.Effects;
 using Calretro.Game.Units.Bullets;
 
 namespace Calretro.Game.Units.Enemys

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Calretro.Game.Effects;
 
 namespace Calretro.Game.Units.Enemys
 {

@@ -2,10 +2,8 @@ using System.Collections;
 
 using UnityEngine;
 
-using Calretro.Base.GameProps.Weapon;
 
 using Calretro.Game.Units.Player;
-using Calretro.Game.Weapons.Signed;
 using Calretro.Game.Ground;
 namespace Calretro.Game.Units.Boxs
 {

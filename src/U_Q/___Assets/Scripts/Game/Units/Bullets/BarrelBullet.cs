@@ -5,7 +5,6 @@ using UnityEngine;
 
 using Calretro.Game.Units.Enemys;
 using Calretro.Game.Hit;
-using Calretro.Game.Weapons.Signed;
 
 namespace Calretro.Game.Units.Bullets
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 
 using Calretro.Game.Hit;
-using Calretro.Game.Weapons.Signed;
 
 namespace Calretro.Game.Units.Bullets{
 	

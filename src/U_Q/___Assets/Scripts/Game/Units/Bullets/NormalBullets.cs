@@ -3,7 +3,6 @@ using UnityEngine;
 using Calretro.Game.Units.Bullets;
 using Calretro.Game.Units.Enemys;
 using Calretro.Game.Hit;
-using Calretro.Game.Weapons.Signed;
 using Calretro.Game.Units.Bullets.Helper;
 using Calretro.Game.Ground;
 

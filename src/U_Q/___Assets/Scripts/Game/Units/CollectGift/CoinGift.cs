@@ -3,9 +3,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using Calretro.Game.Core;
 using Calretro.Game.Units.Player;
-using Calretro.Base.GameProps.Core;
 using Calretro.Game.Unit;
 
 namespace Calretro.Game.Units.CollectGift

@@ -6,7 +6,6 @@ using System;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.SaveDatas.Shop;
 using Calretro.Game.Units.Boxs;
-using Calretro.Game.Directors;
 using Calretro.Game.Units.Player.Property;
 using Calretro.Game.SaveDatas;
 using Calretro.Game.Singleton;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using Calretro.Game.Units.Boxs;
-using Calretro.Game.Directors;
 
 namespace Calretro.Game.Units.Player.Guns
 {
