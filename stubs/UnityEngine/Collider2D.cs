@@ -7,39 +7,20 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         private static int lastId;
-
-        private Vector2 offsetValue;
-        private bool trigger;
         [System.NonSerialized] private int id;
 
-        public Vector2 offset
-        {
-            get { return offsetValue; }
-            set { offsetValue = value; }
-        }
-
-        public bool isTrigger
-        {
-            get { return trigger; }
-            set { trigger = value; }
-        }
+        public Vector2 offset { get; set; }
+        public bool isTrigger { get; set; }
 
         public Rigidbody2D attachedRigidbody
         {
             get { return GetComponentInParent<Rigidbody2D>(); }
         }
 
-        // A number of this collider for the lifetime of the process (keys of trigger pairs).
+        // A number for this collider, for the life of the process (keys of the trigger pairs).
         internal int PhysicsId
         {
-            get
-            {
-                if (id == 0)
-                {
-                    id = ++lastId;
-                }
-                return id;
-            }
+            get { return id != 0 ? id : (id = ++lastId); }
         }
 
         // Adds the world-space shapes of this collider.
@@ -51,62 +32,50 @@ namespace UnityEngine
         {
             Vector3 scale = transform.lossyScale;
             Vector3 position = transform.position;
-            return new Vector2(position.x + (offsetValue.x + local.x) * scale.x, position.y + (offsetValue.y + local.y) * scale.y);
+            return new Vector2(position.x + (offset.x + local.x) * scale.x, position.y + (offset.y + local.y) * scale.y);
         }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        private Vector2 sizeValue = new Vector2(1f, 1f);
-
-        public Vector2 size
-        {
-            get { return sizeValue; }
-            set { sizeValue = value; }
-        }
+        public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
         internal override void GetShapes(List<Shape2D> into)
         {
             Vector3 scale = transform.lossyScale;
-            Vector2 extents = new Vector2(Mathf.Abs(sizeValue.x * scale.x), Mathf.Abs(sizeValue.y * scale.y)) * 0.5f;
+            Vector2 extents = new Vector2(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y)) * 0.5f;
             into.Add(Shape2D.Box(WorldPoint(Vector2.zero), extents, 0f));
         }
     }
 
     public class CircleCollider2D : Collider2D
     {
-        private float radiusValue = 0.5f;
-
-        public float radius
-        {
-            get { return radiusValue; }
-            set { radiusValue = value; }
-        }
+        public float radius { get; set; } = 0.5f;
 
         internal override void GetShapes(List<Shape2D> into)
         {
             Vector3 scale = transform.lossyScale;
             float factor = Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
-            into.Add(Shape2D.Box(WorldPoint(Vector2.zero), Vector2.zero, Mathf.Abs(radiusValue) * factor));
+            into.Add(Shape2D.Box(WorldPoint(Vector2.zero), Vector2.zero, Mathf.Abs(radius) * factor));
         }
     }
 
     public class EdgeCollider2D : Collider2D
     {
-        private Vector2[] pointsValue = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+        private Vector2[] pointList = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
 
-        // A polyline: each point is joined to the next one.
+        // A polyline: each point is joined to the next one. Read and written as copies, as in Unity.
         public Vector2[] points
         {
-            get { return (Vector2[])pointsValue.Clone(); }
-            set { pointsValue = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
+            get { return (Vector2[])pointList.Clone(); }
+            set { pointList = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
         }
 
         internal override void GetShapes(List<Shape2D> into)
         {
-            for (int i = 0; i + 1 < pointsValue.Length; i++)
+            for (int i = 0; i + 1 < pointList.Length; i++)
             {
-                into.Add(Shape2D.Segment(WorldPoint(pointsValue[i]), WorldPoint(pointsValue[i + 1])));
+                into.Add(Shape2D.Segment(WorldPoint(pointList[i]), WorldPoint(pointList[i + 1])));
             }
         }
     }

@@ -11,11 +11,8 @@ namespace UnityEngine
     internal struct Shape2D
     {
         public bool isSegment;
-        public Vector2 center;
-        public Vector2 extents;
+        public Vector2 center, extents, a, b;
         public float radius;
-        public Vector2 a;
-        public Vector2 b;
 
         public static Shape2D Box(Vector2 center, Vector2 extents, float radius)
         {
@@ -100,6 +97,70 @@ namespace UnityEngine
         {
             return Cast(origin, direction, distance, Vector2.zero, radius, layerMask);
         }
+
+        // Enabled colliders of active objects on the layers of the mask, in creation order.
+        private static List<Collider2D> Colliders(int layerMask)
+        {
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0).ToList();
+        }
+
+        private static List<Shape2D> Shapes(Collider2D collider)
+        {
+            List<Shape2D> shapes = new List<Shape2D>();
+            collider.GetShapes(shapes);
+            return shapes;
+        }
+
+        // Sorted by z, as Unity does.
+        private static Collider2D[] Overlap(Shape2D query, int layerMask)
+        {
+            return Colliders(layerMask).Where(c => Shapes(c).Any(s => Overlaps(query, s))).OrderBy(c => c.transform.position.z).ToArray();
+        }
+
+        // Sweeps a box of half size `extents` rounded by `radius` (a point for a ray); hits sorted by distance.
+        private static RaycastHit2D[] Cast(Vector2 origin, Vector2 direction, float distance, Vector2 extents, float radius, int layerMask)
+        {
+            Vector2 d = direction.normalized;
+            Shape2D start = Shape2D.Box(origin, extents, radius);
+            List<RaycastHit2D> hits = new List<RaycastHit2D>();
+            foreach (Collider2D collider in Colliders(layerMask))
+            {
+                float best = float.PositiveInfinity;
+                Vector2 normal = Vector2.zero, point = Vector2.zero;
+                foreach (Shape2D s in Shapes(collider))
+                {
+                    float t = float.PositiveInfinity;
+                    Vector2 n = -d;
+                    if (Overlaps(start, s))
+                    {
+                        t = 0f;
+                    }
+                    else
+                    {
+                        Sweep(origin, d, extents, radius, s, ref t, ref n);
+                    }
+                    if (t < best)
+                    {
+                        best = t;
+                        normal = n;
+                        point = ClosestPoint(s, origin + d * t);
+                    }
+                }
+                if (best <= distance)
+                {
+                    float fraction = distance > 0f && !float.IsInfinity(distance) ? best / distance : 0f;
+                    hits.Add(new RaycastHit2D(collider, point, normal, best, fraction));
+                }
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+
+        private static int Fill<T>(T[] found, T[] results)
+        {
+            int count = Mathf.Min(found.Length, results.Length);
+            System.Array.Copy(found, results, count);
+            return count;
+        }
         #endregion
 
         #region Simulation
@@ -112,13 +173,11 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Vector2 velocity = body.velocity;
                 if (!body.isKinematic)
                 {
-                    velocity += gravity * (body.gravityScale * dt);
-                    body.velocity = velocity;
+                    body.velocity += gravity * (body.gravityScale * dt);
                 }
-                body.position = body.position + velocity * dt;
+                body.position += body.velocity * dt;
                 if (!body.isKinematic)
                 {
                     Resolve(body, colliders);
@@ -134,53 +193,49 @@ namespace UnityEngine
             Physics.gravity = new Vector3(0f, -9.81f, 0f);
         }
 
-        // Pushes the body out of the solid colliders of other bodies and of static objects.
+        // Pushes the body out of the solid colliders of other bodies and of static objects, the deepest
+        // contact first (so that a body walking over the seam of two boxes does not catch on it).
         private static void Resolve(Rigidbody2D body, List<Collider2D> colliders)
         {
-            Vector2 velocity = body.velocity;
-            List<Shape2D> mine = new List<Shape2D>(), other = new List<Shape2D>();
-            foreach (Collider2D own in colliders.Where(c => !c.isTrigger && ReferenceEquals(c.attachedRigidbody, body)))
+            List<Shape2D> mine = new List<Shape2D>(), others = new List<Shape2D>();
+            foreach (Collider2D collider in colliders.Where(c => !c.isTrigger))
             {
-                mine.Clear();
-                own.GetShapes(mine);
-                foreach (Collider2D obstacle in colliders.Where(c => !c.isTrigger && !ReferenceEquals(c.attachedRigidbody, body)))
+                collider.GetShapes(ReferenceEquals(collider.attachedRigidbody, body) ? mine : others);
+            }
+            Vector2 velocity = body.velocity;
+            for (int pass = 0; pass < 8 && mine.Count > 0; pass++)
+            {
+                Vector2 deepest = Vector2.zero, push;
+                foreach (Shape2D own in mine)
                 {
-                    other.Clear();
-                    obstacle.GetShapes(other);
-                    for (int i = 0; i < mine.Count; i++)
+                    foreach (Shape2D obstacle in others)
                     {
-                        for (int j = 0; j < other.Count; j++)
+                        if (Penetration(own, obstacle, out push) && push.sqrMagnitude > deepest.sqrMagnitude)
                         {
-                            Vector2 push;
-                            if (!Penetration(mine[i], other[j], out push))
-                            {
-                                continue;
-                            }
-                            body.position = body.position + push;
-                            for (int k = 0; k < mine.Count; k++)
-                            {
-                                mine[k] = mine[k].Moved(push);
-                            }
-                            if (velocity.x * push.x < 0f)
-                            {
-                                velocity.x = 0f;
-                            }
-                            if (velocity.y * push.y < 0f)
-                            {
-                                velocity.y = 0f;
-                            }
+                            deepest = push;
                         }
                     }
                 }
+                if (deepest.sqrMagnitude == 0f)
+                {
+                    break;
+                }
+                body.position += deepest;
+                for (int k = 0; k < mine.Count; k++)
+                {
+                    mine[k] = mine[k].Moved(deepest);
+                }
+                velocity.x = velocity.x * deepest.x < 0f ? 0f : velocity.x;
+                velocity.y = velocity.y * deepest.y < 0f ? 0f : velocity.y;
             }
             body.velocity = velocity;
         }
 
-        // The move along one axis that takes shape s out of shape t, if they overlap deeper than Eps.
+        // The move along one axis (the shallower) that takes shape s out of shape t, if they overlap deeper than Eps.
         private static bool Penetration(Shape2D s, Shape2D t, out Vector2 push)
         {
             push = Vector2.zero;
-            if (s.isSegment && t.isSegment || !Overlaps(s, t))
+            if (!Overlaps(s, t))
             {
                 return false;
             }
@@ -192,43 +247,25 @@ namespace UnityEngine
             }
             if (t.isSegment)
             {
-                Vector2 along = t.b - t.a;
-                Vector2 n = new Vector2(-along.y, along.x).normalized;
+                Vector2 n = new Vector2(t.a.y - t.b.y, t.b.x - t.a.x).normalized;
                 float side = Vector2.Dot(s.center - t.a, n);
-                if (side < 0f || side == 0f && n.y < 0f)
-                {
-                    n = -n;
-                }
+                n = side < 0f || side == 0f && n.y < 0f ? -n : n;
                 float depth = Vector2.Dot(t.a - s.center, n) + s.extents.x * Mathf.Abs(n.x) + s.extents.y * Mathf.Abs(n.y) + s.radius;
-                if (depth <= Eps)
-                {
-                    return false;
-                }
                 push = Mathf.Abs(n.y) >= Mathf.Abs(n.x) ? new Vector2(0f, depth / n.y) : new Vector2(depth / n.x, 0f);
-                return true;
+                return depth > Eps;
             }
             Vector2 d = s.center - t.center;
             float ox = s.extents.x + s.radius + t.extents.x + t.radius - Mathf.Abs(d.x);
             float oy = s.extents.y + s.radius + t.extents.y + t.radius - Mathf.Abs(d.y);
-            if (ox <= Eps || oy <= Eps || s.radius + t.radius > 0f && BoxDistance(s, t) > s.radius + t.radius - Eps)
-            {
-                return false;
-            }
             push = ox < oy ? new Vector2(Mathf.Sign(d.x) * ox, 0f) : new Vector2(0f, Mathf.Sign(d.y) * oy);
-            return true;
+            return ox > Eps && oy > Eps && (s.radius + t.radius == 0f || BoxDistance(s, t) < s.radius + t.radius - Eps);
         }
 
-        // Trigger pairs need a trigger on one side and a Rigidbody2D on at least one side (not the same one).
+        // A pair needs a trigger on one side and a Rigidbody2D on at least one side (not the same one).
         private static void UpdateTriggers(List<Collider2D> colliders)
         {
-            List<Shape2D>[] shapes = new List<Shape2D>[colliders.Count];
-            Rigidbody2D[] bodies = new Rigidbody2D[colliders.Count];
-            for (int i = 0; i < colliders.Count; i++)
-            {
-                shapes[i] = new List<Shape2D>();
-                colliders[i].GetShapes(shapes[i]);
-                bodies[i] = colliders[i].attachedRigidbody;
-            }
+            List<Shape2D>[] shapes = colliders.Select(Shapes).ToArray();
+            Rigidbody2D[] bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
             Dictionary<long, Collider2D[]> now = new Dictionary<long, Collider2D[]>();
             List<Collider2D[]> entered = new List<Collider2D[]>();
             for (int i = 0; i < colliders.Count; i++)
@@ -241,7 +278,7 @@ namespace UnityEngine
                         continue;
                     }
                     Collider2D[] pair = { colliders[i], colliders[j] };
-                    long key = Key(pair[0], pair[1]);
+                    long key = Key(pair[0].PhysicsId, pair[1].PhysicsId);
                     now[key] = pair;
                     if (!triggerPairs.ContainsKey(key))
                     {
@@ -251,13 +288,10 @@ namespace UnityEngine
             }
             List<Collider2D[]> exited = triggerPairs.Where(p => !now.ContainsKey(p.Key)).Select(p => p.Value).ToList();
             triggerPairs = now;
-            foreach (Collider2D[] pair in exited)
+            foreach (Collider2D[] pair in exited.Where(p => p[0] != null && p[1] != null))
             {
-                if (pair[0] != null && pair[1] != null)
-                {
-                    Send(pair[0], "OnTriggerExit2D", pair[1]);
-                    Send(pair[1], "OnTriggerExit2D", pair[0]);
-                }
+                Send(pair[0], "OnTriggerExit2D", pair[1]);
+                Send(pair[1], "OnTriggerExit2D", pair[0]);
             }
             foreach (Collider2D[] pair in entered)
             {
@@ -266,9 +300,8 @@ namespace UnityEngine
             }
         }
 
-        private static long Key(Collider2D x, Collider2D y)
+        private static long Key(long a, long b)
         {
-            long a = x.PhysicsId, b = y.PhysicsId;
             return a < b ? (a << 32) | b : (b << 32) | a;
         }
 
@@ -282,191 +315,6 @@ namespace UnityEngine
         #endregion
 
         #region Geometry
-        // Enabled colliders of active objects on the layers of the mask, in creation order.
-        private static List<Collider2D> Colliders(int layerMask)
-        {
-            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0).ToList();
-        }
-
-        private static Collider2D[] Overlap(Shape2D query, int layerMask)
-        {
-            List<Shape2D> shapes = new List<Shape2D>();
-            List<Collider2D> found = new List<Collider2D>();
-            foreach (Collider2D collider in Colliders(layerMask))
-            {
-                shapes.Clear();
-                collider.GetShapes(shapes);
-                if (shapes.Any(s => Overlaps(query, s)))
-                {
-                    found.Add(collider);
-                }
-            }
-            return found.OrderBy(c => c.transform.position.z).ToArray();
-        }
-
-        // Sweeps a box of half size `extents` rounded by `radius` (a point for a ray) from origin along direction.
-        private static RaycastHit2D[] Cast(Vector2 origin, Vector2 direction, float distance, Vector2 extents, float radius, int layerMask)
-        {
-            Vector2 d = direction.normalized;
-            Shape2D start = Shape2D.Box(origin, extents, radius);
-            List<Shape2D> shapes = new List<Shape2D>();
-            List<RaycastHit2D> hits = new List<RaycastHit2D>();
-            foreach (Collider2D collider in Colliders(layerMask))
-            {
-                shapes.Clear();
-                collider.GetShapes(shapes);
-                float best = float.PositiveInfinity;
-                Vector2 normal = Vector2.zero, point = Vector2.zero;
-                foreach (Shape2D s in shapes)
-                {
-                    float t;
-                    Vector2 n;
-                    if (Overlaps(start, s))
-                    {
-                        t = 0f;
-                        n = -d;
-                    }
-                    else if (!SweepHit(origin, d, extents, radius, s, out t, out n))
-                    {
-                        continue;
-                    }
-                    if (t < best)
-                    {
-                        best = t;
-                        normal = n;
-                        point = ClosestPoint(s, origin + d * t);
-                    }
-                }
-                if (best <= distance)
-                {
-                    float fraction = float.IsInfinity(distance) ? 0f : distance > 0f ? best / distance : 0f;
-                    hits.Add(new RaycastHit2D(collider, point, normal, best, fraction));
-                }
-            }
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        // Ray from origin along d against the Minkowski sum of the moving shape and s.
-        private static bool SweepHit(Vector2 origin, Vector2 d, Vector2 extents, float radius, Shape2D s, out float t, out Vector2 n)
-        {
-            t = float.PositiveInfinity;
-            n = Vector2.zero;
-            if (!s.isSegment)
-            {
-                RayRoundedBox(origin, d, s.center, s.extents + extents, s.radius + radius, ref t, ref n);
-                return !float.IsPositiveInfinity(t);
-            }
-            if (extents == Vector2.zero && radius == 0f)
-            {
-                RaySegment(origin, d, s.a, s.b, ref t, ref n);
-                return !float.IsPositiveInfinity(t);
-            }
-            RayRoundedBox(origin, d, s.a, extents, radius, ref t, ref n);
-            RayRoundedBox(origin, d, s.b, extents, radius, ref t, ref n);
-            Vector2 along = s.b - s.a;
-            Vector2 side = new Vector2(-along.y, along.x).normalized * radius;
-            for (int corner = 0; corner < 4; corner++)
-            {
-                Vector2 k = new Vector2(corner % 2 == 0 ? extents.x : -extents.x, corner < 2 ? extents.y : -extents.y);
-                RaySegment(origin, d, s.a + k + side, s.b + k + side, ref t, ref n);
-                RaySegment(origin, d, s.a + k - side, s.b + k - side, ref t, ref n);
-            }
-            return !float.IsPositiveInfinity(t);
-        }
-
-        private static void RayRoundedBox(Vector2 o, Vector2 d, Vector2 c, Vector2 e, float r, ref float best, ref Vector2 normal)
-        {
-            if (r <= 0f)
-            {
-                RayBox(o, d, c, e, ref best, ref normal);
-                return;
-            }
-            RayBox(o, d, c, e + new Vector2(r, 0f), ref best, ref normal);
-            RayBox(o, d, c, e + new Vector2(0f, r), ref best, ref normal);
-            for (int corner = 0; corner < 4; corner++)
-            {
-                RayCircle(o, d, c + new Vector2(corner % 2 == 0 ? e.x : -e.x, corner < 2 ? e.y : -e.y), r, ref best, ref normal);
-            }
-        }
-
-        private static void RayBox(Vector2 o, Vector2 d, Vector2 c, Vector2 e, ref float best, ref Vector2 normal)
-        {
-            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            Vector2 n = Vector2.zero;
-            if (Slab(o.x, d.x, c.x, e.x, Vector2.right, ref tMin, ref tMax, ref n) && Slab(o.y, d.y, c.y, e.y, Vector2.up, ref tMin, ref tMax, ref n)
-                && Mathf.Max(tMin, 0f) < best)
-            {
-                best = Mathf.Max(tMin, 0f);
-                normal = n;
-            }
-        }
-
-        private static bool Slab(float o, float d, float c, float e, Vector2 axis, ref float tMin, ref float tMax, ref Vector2 n)
-        {
-            if (Mathf.Abs(d) < 1e-9f)
-            {
-                return Mathf.Abs(o - c) <= e;
-            }
-            float t1 = (c - e - o) / d, t2 = (c + e - o) / d;
-            Vector2 face = -axis;
-            if (t1 > t2)
-            {
-                float swap = t1;
-                t1 = t2;
-                t2 = swap;
-                face = axis;
-            }
-            if (t1 > tMin)
-            {
-                tMin = t1;
-                n = face;
-            }
-            tMax = Mathf.Min(tMax, t2);
-            return tMin <= tMax && tMax >= 0f;
-        }
-
-        private static void RayCircle(Vector2 o, Vector2 d, Vector2 c, float r, ref float best, ref Vector2 normal)
-        {
-            Vector2 m = o - c;
-            float b = Vector2.Dot(m, d), q = Vector2.Dot(m, m) - r * r, disc = b * b - q;
-            if (disc < 0f || -b + Mathf.Sqrt(disc) < 0f)
-            {
-                return;
-            }
-            float t = Mathf.Max(-b - Mathf.Sqrt(disc), 0f);
-            if (t < best)
-            {
-                best = t;
-                normal = (o + d * t - c).normalized;
-            }
-        }
-
-        private static void RaySegment(Vector2 o, Vector2 d, Vector2 p, Vector2 q, ref float best, ref Vector2 normal)
-        {
-            Vector2 s = q - p, w = p - o;
-            float den = Cross(d, s);
-            if (Mathf.Abs(den) < 1e-9f)
-            {
-                return;
-            }
-            float t = Cross(w, s) / den, u = Cross(w, d) / den;
-            if (t < 0f || u < 0f || u > 1f || t >= best)
-            {
-                return;
-            }
-            best = t;
-            normal = new Vector2(-s.y, s.x).normalized;
-            if (Vector2.Dot(normal, d) > 0f)
-            {
-                normal = -normal;
-            }
-        }
-
-        private static float Cross(Vector2 a, Vector2 b)
-        {
-            return a.x * b.y - a.y * b.x;
-        }
-
         internal static bool Overlaps(Shape2D s, Shape2D t)
         {
             if (s.isSegment && t.isSegment)
@@ -481,7 +329,7 @@ namespace UnityEngine
             return BoxDistance(s, t) <= s.radius + t.radius + Eps;
         }
 
-        // Distance between the (unrounded) boxes of s and t.
+        // Distance between the boxes of s and t, without their rounding.
         private static float BoxDistance(Shape2D s, Shape2D t)
         {
             float dx = Mathf.Max(0f, Mathf.Abs(s.center.x - t.center.x) - s.extents.x - t.extents.x);
@@ -491,25 +339,25 @@ namespace UnityEngine
 
         private static float SegmentBoxDistance(Vector2 a, Vector2 b, Vector2 c, Vector2 e)
         {
-            float t = 1f;
+            float t = float.PositiveInfinity;
             Vector2 n = Vector2.zero;
             RayBox(a, b - a, c, e, ref t, ref n);
-            if (t < 1f || PointBoxDistance(b, c, e) == 0f)
+            if (t <= 1f)
             {
                 return 0f;
             }
-            float best = Mathf.Min(PointBoxDistance(a, c, e), PointBoxDistance(b, c, e));
-            for (int corner = 0; corner < 4; corner++)
+            Shape2D box = Shape2D.Box(c, e, 0f);
+            float best = Mathf.Min(BoxDistance(Shape2D.Box(a, Vector2.zero, 0f), box), BoxDistance(Shape2D.Box(b, Vector2.zero, 0f), box));
+            for (int i = 0; i < 4; i++)
             {
-                Vector2 k = c + new Vector2(corner % 2 == 0 ? e.x : -e.x, corner < 2 ? e.y : -e.y);
-                best = Mathf.Min(best, (ClosestOnSegment(a, b, k) - k).magnitude);
+                best = Mathf.Min(best, (ClosestOnSegment(a, b, Corner(c, e, i)) - Corner(c, e, i)).magnitude);
             }
             return best;
         }
 
-        private static float PointBoxDistance(Vector2 p, Vector2 c, Vector2 e)
+        private static Vector2 Corner(Vector2 c, Vector2 e, int i)
         {
-            return BoxDistance(Shape2D.Box(p, Vector2.zero, 0f), Shape2D.Box(c, e, 0f));
+            return c + new Vector2(i % 2 == 0 ? e.x : -e.x, i < 2 ? e.y : -e.y);
         }
 
         private static Vector2 ClosestOnSegment(Vector2 a, Vector2 b, Vector2 p)
@@ -530,11 +378,83 @@ namespace UnityEngine
             return v.magnitude > 1e-6f ? q + v.normalized * Mathf.Min(s.radius, v.magnitude) : q;
         }
 
-        private static int Fill<T>(T[] found, T[] results)
+        // Ray from origin along d against the Minkowski sum of the moving shape (extents, radius) and s;
+        // keeps the nearest hit in t and n.
+        private static void Sweep(Vector2 o, Vector2 d, Vector2 extents, float radius, Shape2D s, ref float t, ref Vector2 n)
         {
-            int count = Mathf.Min(found.Length, results.Length);
-            System.Array.Copy(found, results, count);
-            return count;
+            if (!s.isSegment)
+            {
+                RayRoundedBox(o, d, s.center, s.extents + extents, s.radius + radius, ref t, ref n);
+                return;
+            }
+            RayRoundedBox(o, d, s.a, extents, radius, ref t, ref n);
+            RayRoundedBox(o, d, s.b, extents, radius, ref t, ref n);
+            Vector2 side = new Vector2(s.a.y - s.b.y, s.b.x - s.a.x).normalized * radius;
+            for (int i = 0; i < 4; i++)
+            {
+                Vector2 k = Corner(Vector2.zero, extents, i);
+                RaySegment(o, d, s.a + k + side, s.b + k + side, ref t, ref n);
+                RaySegment(o, d, s.a + k - side, s.b + k - side, ref t, ref n);
+            }
+        }
+
+        private static void RayRoundedBox(Vector2 o, Vector2 d, Vector2 c, Vector2 e, float r, ref float t, ref Vector2 n)
+        {
+            RayBox(o, d, c, e + new Vector2(r, 0f), ref t, ref n);
+            RayBox(o, d, c, e + new Vector2(0f, r), ref t, ref n);
+            for (int i = 0; i < 4 && r > 0f; i++)
+            {
+                Vector2 m = o - Corner(c, e, i);
+                float b = Vector2.Dot(m, d), disc = b * b - Vector2.Dot(m, m) + r * r;
+                float hit = disc < 0f || -b + Mathf.Sqrt(disc) < 0f ? float.PositiveInfinity : Mathf.Max(-b - Mathf.Sqrt(disc), 0f);
+                if (hit < t)
+                {
+                    t = hit;
+                    n = (m + d * hit).normalized;
+                }
+            }
+        }
+
+        private static void RayBox(Vector2 o, Vector2 d, Vector2 c, Vector2 e, ref float t, ref Vector2 n)
+        {
+            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+            Vector2 face = Vector2.zero;
+            if (Slab(o.x, d.x, c.x, e.x, Vector2.right, ref tMin, ref tMax, ref face) && Slab(o.y, d.y, c.y, e.y, Vector2.up, ref tMin, ref tMax, ref face)
+                && Mathf.Max(tMin, 0f) < t)
+            {
+                t = Mathf.Max(tMin, 0f);
+                n = face;
+            }
+        }
+
+        private static bool Slab(float o, float d, float c, float e, Vector2 axis, ref float tMin, ref float tMax, ref Vector2 face)
+        {
+            if (Mathf.Abs(d) < 1e-9f)
+            {
+                return Mathf.Abs(o - c) <= e;
+            }
+            float near = (c - e * Mathf.Sign(d) - o) / d, far = (c + e * Mathf.Sign(d) - o) / d;
+            if (near > tMin)
+            {
+                tMin = near;
+                face = axis * -Mathf.Sign(d);
+            }
+            tMax = Mathf.Min(tMax, far);
+            return tMin <= tMax && tMax >= 0f;
+        }
+
+        private static void RaySegment(Vector2 o, Vector2 d, Vector2 p, Vector2 q, ref float t, ref Vector2 n)
+        {
+            Vector2 s = q - p, w = p - o;
+            float den = d.x * s.y - d.y * s.x;
+            float hit = (w.x * s.y - w.y * s.x) / den, u = (w.x * d.y - w.y * d.x) / den;
+            if (Mathf.Abs(den) < 1e-9f || hit < 0f || u < 0f || u > 1f || hit >= t)
+            {
+                return;
+            }
+            t = hit;
+            n = new Vector2(-s.y, s.x).normalized;
+            n = Vector2.Dot(n, d) > 0f ? -n : n;
         }
         #endregion
     }

@@ -1,5 +1,5 @@
 // Part of the stand-in for the Unity engine: Rigidbody2D and the results of 2D casts, plus the few 3D
-// physics types that the scripts name (nothing simulates them).
+// physics types that the scripts name (no 3D physics runs).
 namespace UnityEngine
 {
     public enum CollisionDetectionMode2D
@@ -16,55 +16,38 @@ namespace UnityEngine
         Extrapolate
     }
 
-    // Moved by Physics2D.Step: by its velocity (with gravity and pushed out of solid colliders unless kinematic).
+    // Physics2D.Step moves it by its velocity (with gravity, and out of solid colliders, unless kinematic).
     public class Rigidbody2D : Component
     {
-        private Vector2 velocityValue;
-        private float angularVelocityValue;
-        private float gravityScaleValue = 1f;
-        private bool kinematic;
-        private CollisionDetectionMode2D detectionMode = CollisionDetectionMode2D.Discrete;
-        private RigidbodyInterpolation2D interpolationMode = RigidbodyInterpolation2D.None;
+        private Vector2 linearVelocity;
+        private float spin;
         [System.NonSerialized] internal bool sleeping;
 
-        // Setting a velocity that is not zero wakes the body, as in Unity.
+        // A velocity that is not zero wakes the body, as in Unity.
         public Vector2 velocity
         {
-            get { return velocityValue; }
+            get { return linearVelocity; }
             set
             {
-                velocityValue = value;
-                if (value.x != 0f || value.y != 0f)
-                {
-                    sleeping = false;
-                }
+                linearVelocity = value;
+                sleeping &= value.x == 0f && value.y == 0f;
             }
         }
 
         public float angularVelocity
         {
-            get { return angularVelocityValue; }
+            get { return spin; }
             set
             {
-                angularVelocityValue = value;
-                if (value != 0f)
-                {
-                    sleeping = false;
-                }
+                spin = value;
+                sleeping &= value == 0f;
             }
         }
 
-        public float gravityScale
-        {
-            get { return gravityScaleValue; }
-            set { gravityScaleValue = value; }
-        }
-
-        public bool isKinematic
-        {
-            get { return kinematic; }
-            set { kinematic = value; }
-        }
+        public float gravityScale { get; set; } = 1f;
+        public bool isKinematic { get; set; }
+        public CollisionDetectionMode2D collisionDetectionMode { get; set; } = CollisionDetectionMode2D.Discrete;
+        public RigidbodyInterpolation2D interpolation { get; set; }
 
         public Vector2 position
         {
@@ -72,23 +55,11 @@ namespace UnityEngine
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
 
-        public CollisionDetectionMode2D collisionDetectionMode
-        {
-            get { return detectionMode; }
-            set { detectionMode = value; }
-        }
-
-        public RigidbodyInterpolation2D interpolation
-        {
-            get { return interpolationMode; }
-            set { interpolationMode = value; }
-        }
-
-        // A sleeping body keeps still until it is woken; falling asleep stops it, as Box2D does.
+        // A sleeping body keeps still until something wakes it; falling asleep stops it, as in Box2D.
         public void Sleep()
         {
-            velocityValue = Vector2.zero;
-            angularVelocityValue = 0f;
+            linearVelocity = Vector2.zero;
+            spin = 0f;
             sleeping = true;
         }
 
@@ -100,7 +71,7 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        private Collider2D hitCollider;
+        private readonly Collider2D hitCollider;
 
         internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction) : this()
         {
@@ -121,17 +92,13 @@ namespace UnityEngine
             get { return hitCollider != null ? hitCollider.attachedRigidbody : null; }
         }
 
-        // As in Unity: the body's transform when the collider has one, else the collider's.
+        // As in Unity: the transform of the body when the collider has one, else the collider's.
         public Transform transform
         {
             get
             {
                 Rigidbody2D body = rigidbody;
-                if (body != null)
-                {
-                    return body.transform;
-                }
-                return hitCollider != null ? hitCollider.transform : null;
+                return body != null ? body.transform : hitCollider != null ? hitCollider.transform : null;
             }
         }
 
@@ -151,50 +118,25 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
     }
 
-    // 3D body: it keeps its values; no 3D physics runs.
     public class Rigidbody : Component
     {
-        private Vector3 velocityValue;
-        private Vector3 angularVelocityValue;
-
-        public Vector3 velocity
-        {
-            get { return velocityValue; }
-            set { velocityValue = value; }
-        }
-
-        public Vector3 angularVelocity
-        {
-            get { return angularVelocityValue; }
-            set { angularVelocityValue = value; }
-        }
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
 
         public void Sleep()
         {
-            velocityValue = Vector3.zero;
-            angularVelocityValue = Vector3.zero;
+            velocity = Vector3.zero;
+            angularVelocity = Vector3.zero;
         }
     }
 
     public class BoxCollider : Component
     {
-        private Vector3 centerValue = Vector3.zero;
-        private Vector3 sizeValue = Vector3.one;
-
-        public Vector3 center
-        {
-            get { return centerValue; }
-            set { centerValue = value; }
-        }
-
-        public Vector3 size
-        {
-            get { return sizeValue; }
-            set { sizeValue = value; }
-        }
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
     }
 
-    // Argument of the 3D collision messages, which never fire in this 2D stand-in.
+    // The argument of the 3D collision messages, which never come in this 2D stand-in.
     public class Collision
     {
         public GameObject gameObject { get; internal set; }

@@ -1,0 +1,83 @@
+// The start: does the engine's part where Unity would load the first scene. It registers a builder for each
+// scene, loads the boot scene, steps frames, clicks the menu's buttons as a player would and prints what the game did.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Calretro.Game.Fx;
+using Calretro.Game.Gui;
+
+public static class Program
+{
+    public static void Main()
+    {
+        Scenes.Register();
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("SceneLog").AddComponent<SceneLog>());
+        FxLoaderView.LoadScene("boot");
+        Host.Run(1.5f);
+
+        Host.Click("Campaign");
+        Host.Click("Back");
+        Host.Click("Options");
+        Host.Click("Back");
+        Host.Click("Campaign");
+        Host.Click("Level 1");
+        Host.Run(1.5f);
+
+        Console.WriteLine("press F5");
+        Host.Press(KeyCode.F5);
+        Host.Run(0.1f);
+    }
+}
+
+/// <summary>Prints each scene that the engine loads: a persistent object of the start's own, told by the engine's message.</summary>
+public class SceneLog : MonoBehaviour
+{
+    public void OnLevelWasLoaded(int level)
+    {
+        Console.WriteLine("scene loaded: " + Application.loadedLevelName);
+    }
+}
+
+/// <summary>The host's side of a player: frames, animation states that the scenes' controllers would reach, clicks and keys.</summary>
+public static class Host
+{
+    private static string shownMenu;
+
+    /// <summary>Steps frames for the given seconds, printing each change of the open menu.</summary>
+    public static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds; t += Engine.frameTime)
+        {
+            PlayControllers();
+            Engine.Step();
+            string menu = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.IsOpen).Select(m => m.name));
+            if (menu != shownMenu && menu != "")
+                Console.WriteLine("menu open: " + (shownMenu = menu));
+        }
+    }
+
+    /// <summary>Plays the states that the menus' animation controllers reach from their parameters.</summary>
+    public static void PlayControllers()
+    {
+        foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>())
+            a.Play(a.GetBool("start") ? "fade_in_menu_on" : a.GetBool("IsOpen") ? "Open" : "Closed");
+    }
+
+    /// <summary>Clicks the button of the open menu that bears this name.</summary>
+    public static void Click(string name)
+    {
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name && b.GetComponentInParent<Menu>().IsOpen);
+        Console.WriteLine("click " + name);
+        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Run(0.5f);
+    }
+
+    public static void Press(KeyCode key)
+    {
+        Engine.Press(key);
+        Engine.Step();
+        Engine.Release(key);
+    }
+}
