@@ -162,7 +162,7 @@ namespace UnityEngine
                 bool engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (!f.IsPublic && !engineType))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && !engineType))
                         continue;
                     f.SetValue(to, MapValue(f.GetValue(from), map));
                 }
@@ -190,7 +190,7 @@ namespace UnityEngine
                     copy.Add(MapValue(item, map));
                 return copy;
             }
-            if (value != null && (value.GetType().Attributes & TypeAttributes.Serializable) != 0 && value.GetType().IsClass && value.GetType().Assembly != typeof(object).Assembly)
+            if (value != null && value.GetType().IsDefined(typeof(SerializableAttribute), false) && value.GetType().IsClass && value.GetType().Assembly != typeof(object).Assembly)
             {
                 object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
                 CopyFields(value, copy, map);

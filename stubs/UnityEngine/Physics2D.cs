@@ -252,7 +252,7 @@ namespace UnityEngine
                 n = side < 0f || side == 0f && n.y < 0f ? -n : n;
                 float depth = Vector2.Dot(t.a - s.center, n) + s.extents.x * Mathf.Abs(n.x) + s.extents.y * Mathf.Abs(n.y) + s.radius;
                 push = Mathf.Abs(n.y) >= Mathf.Abs(n.x) ? new Vector2(0f, depth / n.y) : new Vector2(depth / n.x, 0f);
-                return depth > Eps;
+                return depth > Eps && n.sqrMagnitude > 0f;
             }
             Vector2 d = s.center - t.center;
             float ox = s.extents.x + s.radius + t.extents.x + t.radius - Mathf.Abs(d.x);

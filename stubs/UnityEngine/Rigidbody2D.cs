@@ -71,25 +71,20 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        private readonly Collider2D hitCollider;
-
         internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction) : this()
         {
-            hitCollider = collider;
+            this.collider = collider;
             this.point = point;
             this.normal = normal;
             this.distance = distance;
             this.fraction = fraction;
         }
 
-        public Collider2D collider
-        {
-            get { return hitCollider; }
-        }
+        public Collider2D collider { get; private set; }
 
         public Rigidbody2D rigidbody
         {
-            get { return hitCollider != null ? hitCollider.attachedRigidbody : null; }
+            get { return collider != null ? collider.attachedRigidbody : null; }
         }
 
         // As in Unity: the transform of the body when the collider has one, else the collider's.
@@ -98,7 +93,7 @@ namespace UnityEngine
             get
             {
                 Rigidbody2D body = rigidbody;
-                return body != null ? body.transform : hitCollider != null ? hitCollider.transform : null;
+                return body != null ? body.transform : collider != null ? collider.transform : null;
             }
         }
 

@@ -13,7 +13,9 @@ namespace Calretro.Game.Inputs {
         [XmlIgnore]
         private List<PropertyControl> _keyboardAll;
 
+        [XmlIgnore]
         public PropertyControl joypad { get; private set; }
+        [XmlIgnore]
         public PropertyControl keyboardFirst { get; private set; }
 
         [XmlIgnore]
@@ -37,6 +39,7 @@ namespace Calretro.Game.Inputs {
                 return _keyboardAll;
             }
         }
+        [XmlIgnore]
         public int keyboardsCount { get; private set; }
 
         public void Initialize()
@@ -108,18 +111,27 @@ namespace Calretro.Game.Inputs {
 
         private KeyType? _type;
 
-        [XmlAttribute("type")]
+        [XmlIgnore]
         public KeyType? Type {
             get { return _type; }
             set {_type = value; }
         }
 
+        [XmlAttribute("type")]
+        public KeyType XmlType { get { return _type.GetValueOrDefault(); } set { _type = value; } }
+
         private KeyCode? _keyValue;
 
-        [XmlAttribute("keyValue")]
+        [XmlIgnore]
         public KeyCode? KeyValue {
             get { return _keyValue; }
             set { _keyValue = value; }
+        }
+
+        [XmlAttribute("keyValue")]
+        public string XmlKeyValue {
+            get { return _keyValue.HasValue ? _keyValue.Value.ToString() : null; }
+            set { _keyValue = (KeyCode)System.Enum.Parse(typeof(KeyCode), value); }
         }
 
         public static bool IsKeyRight(KeyCode? key, bool enter = false)

@@ -144,7 +144,7 @@ namespace Calretro.Game.Inputs
         {
             xmlDoc = new XmlSerializer(typeof(PropertyControls));
 
-            string xml = PlayerPrefs.GetString(DATA_MAP, string.Empty);
+            string xml = PlayerPrefs.GetString(DATA_MAP, Resources.Load<TextAsset>("Data/controls").text);
             if (!string.IsNullOrEmpty(xml))
             {
                 MemoryStream ms = new MemoryStream(Utils.GetBytesArray(xml));

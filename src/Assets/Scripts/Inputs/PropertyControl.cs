@@ -87,6 +87,9 @@ namespace Calretro.Game.Inputs
         /// type
         /// </summary>
         [XmlAttribute("type")]
+        public ControlType XmlType { get { return _type.GetValueOrDefault(); } set { _type = value; } }
+
+        [XmlIgnore]
         public ControlType? Type
         {
             get

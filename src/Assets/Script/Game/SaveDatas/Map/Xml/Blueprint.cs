@@ -7,8 +7,11 @@ namespace Calretro.Game.SaveDatas.Map.Xml
 {
 	public class Blueprint
 	{
-		[XmlAttribute("type")]
+		[XmlIgnore]
 		public Type? type;
+
+		[XmlAttribute("type")]
+		public Type xmlType { get { return type.GetValueOrDefault(); } set { type = value; } }
 		
 		[XmlElement(typeof(string))]
 		public List<string> names; //name id files
