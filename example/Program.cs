@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Calretro.Game.Fx;
 using Calretro.Game.Gui;
+using Calretro.Game.Inputs;
 
 public static class Program
 {
@@ -16,7 +17,13 @@ public static class Program
         UnityEngine.Object.DontDestroyOnLoad(new GameObject("SceneLog").AddComponent<SceneLog>());
         FxLoaderView.LoadScene("boot");
         Host.Run(1.5f);
+        var keyboard = InputControl.instance.keyboardFirst;
+        Console.WriteLine("controls loaded: " + InputControl.instance.keyboardsCount + " keyboards, the first moves with "
+            + keyboard.KeyLeft + "/" + keyboard.KeyRight + " and jumps with " + keyboard.KeyJump);
 
+        Host.Press(KeyCode.DownArrow);
+        Host.Press(KeyCode.Return);
+        Host.Press(KeyCode.Escape);
         Host.Click("Campaign");
         Host.Click("Back");
         Host.Click("Options");
@@ -25,7 +32,6 @@ public static class Program
         Host.Click("Level 1");
         Host.Run(1.5f);
 
-        Console.WriteLine("press F5");
         Host.Press(KeyCode.F5);
         Host.Run(0.1f);
     }
@@ -44,6 +50,7 @@ public class SceneLog : MonoBehaviour
 public static class Host
 {
     private static string shownMenu;
+    private static GameObject shownSelection;
 
     /// <summary>Steps frames for the given seconds, printing each change of the open menu.</summary>
     public static void Run(float seconds)
@@ -55,6 +62,9 @@ public static class Host
             string menu = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.IsOpen).Select(m => m.name));
             if (menu != shownMenu && menu != "")
                 Console.WriteLine("menu open: " + (shownMenu = menu));
+            GameObject selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected != shownSelection && selected != null)
+                Console.WriteLine("selected: " + (shownSelection = selected).name);
         }
     }
 
@@ -74,10 +84,13 @@ public static class Host
         Run(0.5f);
     }
 
+    /// <summary>Presses and releases a key, then steps a little.</summary>
     public static void Press(KeyCode key)
     {
+        Console.WriteLine("press " + key);
         Engine.Press(key);
-        Engine.Step();
+        Run(0.1f);
         Engine.Release(key);
+        Run(0.4f);
     }
 }

@@ -44,7 +44,9 @@ public static class Scenes
     /// <summary>The main menu: the central menu, the options and the zone selection, with their buttons.</summary>
     public static void MainMenu()
     {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var events = new GameObject("EventSystem");
+        events.AddComponent<EventSystem>();
+        var keys = events.AddComponent<KeyboardInputMode>();
         new GameObject("Music").AddComponent<MusicStarter>();
 
         var manager = new GameObject("MenuManager");
@@ -62,6 +64,7 @@ public static class Scenes
 
         var optionsMenu = options.gameObject.AddComponent<Options>();
         AddButton(options.transform, "Back", optionsMenu.OnButtonBack);
+        AddControls(options.transform);
 
         var stateSelected = state.gameObject.AddComponent<StateSelected>();
         var zone = new GameObject("Zone 1").AddComponent<Zone>();
@@ -75,6 +78,35 @@ public static class Scenes
         var menuManager = manager.AddComponent<MenuManager>();
         menuManager.currentMenu = central;
         menuManager.firstSelected = campaign.gameObject;
+        keys.menuManager = menuManager;
+    }
+
+    /// <summary>The controls panel of the options: the joypad's buttons and the keys of four keyboards, each rebound when chosen.</summary>
+    private static void AddControls(Transform options)
+    {
+        var controls = new GameObject("Controls");
+        controls.transform.SetParent(options);
+        var panel = new GameObject("Panel").transform;
+        panel.SetParent(controls.transform);
+        string[] joy = { "Input_SHOOT", "Input_JUMP", "Input_THROW" };
+        string[] key = { "Input_UP", "Input_DOWN", "Input_LEFT", "Input_RIGHT", "Input_SHOOT", "Input_JUMP", "Input_THROW" };
+        for (int i = 1; i <= 5; i++)
+        {
+            var canvas = new GameObject("P" + i + "_Input").transform;
+            canvas.SetParent(panel);
+            canvas.localPosition = new Vector3(i * 200f, 0f, 0f);
+            foreach (string input in i == 1 ? joy : key)
+            {
+                Button button = AddButton(canvas, input, null);
+                UIInputBase ui = i == 1 ? (UIInputBase)button.gameObject.AddComponent<UIManagerInputJoy>() : button.gameObject.AddComponent<UIManagerInputKey>();
+                button.onClick.AddListener(ui.StartInputKey);
+                new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
+                var insert = new GameObject("insert");
+                insert.transform.SetParent(button.transform);
+                insert.SetActive(false);
+            }
+        }
+        controls.AddComponent<UIManagerInput>();
     }
 
     /// <summary>A level: its music, and the developer key that reloads it.</summary>
@@ -98,9 +130,11 @@ public static class Scenes
         var go = new GameObject(name);
         go.AddComponent<RectTransform>();
         go.transform.SetParent(parent);
+        go.transform.localPosition = new Vector3(0f, -50f * parent.childCount, 0f);
         go.AddComponent<Image>();
         var button = go.AddComponent<Button>();
-        button.onClick.AddListener(onClick);
+        if (onClick != null)
+            button.onClick.AddListener(onClick);
         return button;
     }
 }
