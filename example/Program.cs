@@ -8,6 +8,8 @@ using UnityEngine.UI;
 using Calretro.Game.Fx;
 using Calretro.Game.Gui;
 using Calretro.Game.Inputs;
+using Calretro.Game.SaveDatas.Map;
+using Calretro.Game.Units.Player;
 
 public static class Program
 {
@@ -32,6 +34,10 @@ public static class Program
         Host.Click("Level 1");
         Host.Run(1.5f);
 
+        Host.Hold(KeyCode.RightArrow, 1.2f);
+        Host.Press(KeyCode.Z);
+        Host.Run(1f);
+
         Host.Press(KeyCode.F5);
         Host.Run(0.1f);
     }
@@ -49,8 +55,9 @@ public class SceneLog : MonoBehaviour
 /// <summary>The host's side of a player: frames, animation states that the scenes' controllers would reach, clicks and keys.</summary>
 public static class Host
 {
-    private static string shownMenu;
+    private static string shownMenu, shownClip;
     private static GameObject shownSelection;
+    private static int shownCoins;
 
     /// <summary>Steps frames for the given seconds, printing each change of the open menu.</summary>
     public static void Run(float seconds)
@@ -65,6 +72,11 @@ public static class Host
             GameObject selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
             if (selected != shownSelection && selected != null)
                 Console.WriteLine("selected: " + (shownSelection = selected).name);
+            Guy guy = UnityEngine.Object.FindObjectOfType<Guy>();
+            if (guy != null && guy.mgAnims.CurrentClipName != shownClip)
+                Console.WriteLine("clip: " + (shownClip = guy.mgAnims.CurrentClipName) + " at " + guy.transform.position);
+            if (MapManager.instance != null && MapManager.instance.currentCollectedCoins != shownCoins)
+                Console.WriteLine("coins: " + (shownCoins = MapManager.instance.currentCollectedCoins));
         }
     }
 
@@ -82,6 +94,15 @@ public static class Host
         Console.WriteLine("click " + name);
         ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         Run(0.5f);
+    }
+
+    /// <summary>Holds a key down for the given seconds.</summary>
+    public static void Hold(KeyCode key, float seconds)
+    {
+        Console.WriteLine("hold " + key);
+        Engine.Press(key);
+        Run(seconds);
+        Engine.Release(key);
     }
 
     /// <summary>Presses and releases a key, then steps a little.</summary>

@@ -1,6 +1,7 @@
 // The scenes of the start, built in code as the scene files would hold them: the boot scene with the persistent
 // managers, the main menu and a level.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,7 +13,13 @@ using Calretro.Game.Gui.MobileGUI.MainMenu.StateSelected;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Music;
+using Calretro.Game;
+using Calretro.Game.Anim;
+using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Shop;
+using Calretro.Game.Units.CollectGift;
+using Calretro.Game.Units.Player;
+using Calretro.Game.Units.Player.Climb;
 
 public static class Scenes
 {
@@ -28,6 +35,7 @@ public static class Scenes
     {
         new GameObject("InputControl").AddComponent<InputControl>();
         new GameObject("Preferency").AddComponent<Preferency>();
+        new GameObject("MapManager").AddComponent<MapManager>();
         new GameObject("ShopManager").AddComponent<ShopManager>();
         var music = new GameObject("MusicManager").AddComponent<MusicManager>();
         music.units = new[] { MusicUnit("menu_main"), MusicUnit("level_1") };
@@ -109,11 +117,98 @@ public static class Scenes
         controls.AddComponent<UIManagerInput>();
     }
 
-    /// <summary>A level: its music, and the developer key that reloads it.</summary>
+    /// <summary>A level: ground with a ledge, coins, the HUD, the pool, its music, the developer key that reloads it, and the player.</summary>
     public static void Level()
     {
+        new GameObject("PoolManager").AddComponent<PoolManager>().items = new PoolManager.PoolItem[0];
         new GameObject("Music").AddComponent<MusicStarter>();
         new GameObject("Spadowa").AddComponent<Spadowa>();
+        Hud();
+        Ground("Ground", new Vector2(10f, -0.5f), new Vector2(40f, 1f));
+        Ground("Ledge", new Vector2(14f, 3.5f), new Vector2(6f, 1f));
+        Coin(new Vector2(3f, 0.8f), 1);
+        Coin(new Vector2(5f, 0.8f), 2);
+        Player(new Vector2(0f, 0.8f));
+    }
+
+    public static GameObject Ground(string name, Vector2 position, Vector2 size)
+    {
+        var ground = new GameObject(name);
+        ground.layer = LayersManager.LAYER_INDEX_GROUND;
+        ground.transform.position = position;
+        ground.AddComponent<BoxCollider2D>().size = size;
+        return ground;
+    }
+
+    public static CoinGift Coin(Vector2 position, int value)
+    {
+        var coin = new GameObject("Coin").AddComponent<CoinGift>();
+        coin.transform.position = position;
+        coin.value = new CoinGift.CoinValue { from = value, to = value };
+        coin.radius = 0.5f;
+        return coin;
+    }
+
+    /// <summary>The in-level HUD: coins, shoes' jumps, grenades and fuel.</summary>
+    public static GUIManager Hud()
+    {
+        var hud = new GameObject("GUI");
+        Label(hud.transform, "UI_Cash");
+        return hud.AddComponent<GUIManager>();
+    }
+
+    private static Text Label(Transform parent, string name)
+    {
+        var panel = new GameObject(name);
+        panel.transform.SetParent(parent);
+        var count = new GameObject("_count");
+        count.transform.SetParent(panel.transform);
+        return count.AddComponent<Text>();
+    }
+
+    /// <summary>The player as its level prefab holds it: body, feet, animation clips, sounds and the hands that grip ledges.</summary>
+    public static Guy Player(Vector2 position)
+    {
+        var go = new GameObject("Guy");
+        go.tag = "Player";
+        go.layer = LayersManager.LAYER_INDEX_PLAYER;
+        go.transform.position = position;
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<AudioSource>();
+        go.AddComponent<Rigidbody2D>().gravityScale = 3f;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
+        var anim = go.AddComponent<GuyAnim>();
+        anim.clips = new[] { "idle", "idle_gun", "move", "move_gun", "fall", "fall_gun", "jump", "jump_gun", "edge" }
+            .Select(n => Clip(n, true))
+            .Concat(new[] { "idle_fall", "idle_gun_fall", "move_fall", "move_gun_fall", "attack", "guy_granade" }.Select(n => Clip(n, false)))
+            .ToArray();
+        go.AddComponent<GuySoundsFx>().soundUnits = new[] { GuySoundsFx.SoundType.jump, GuySoundsFx.SoundType.jumpWithGun, GuySoundsFx.SoundType.fall, GuySoundsFx.SoundType.fallWithGun }
+            .Select(t => new GuySoundsFx.AudioUnitGuy { type = t, clip = new AudioClip { name = t.ToString() }, pinchMin = 1f, pinchMax = 1f }).ToArray();
+        var guy = go.AddComponent<Guy>();
+        guy.feet = new Feet(new Vector2(-0.3f, -0.5f), new Vector2(0.3f, -0.5f), 0.3f);
+
+        var climb = new GameObject("climb");
+        climb.transform.SetParent(go.transform, false);
+        foreach (float side in new[] { -1f, 1f })
+        {
+            var hand = climb.AddComponent<CircleCollider2D>();
+            hand.isTrigger = true;
+            hand.offset = new Vector2(0.5f * side, 0.8f);
+            hand.radius = 0.2f;
+            var head = new GameObject(side < 0f ? "left" : "right");
+            head.transform.SetParent(climb.transform, false);
+            head.transform.localPosition = new Vector3(0.5f * side, 1.3f, 0f);
+            var safe = head.AddComponent<SafeClimbJump>();
+            safe.colliLayers = new[] { LayersManager.LAYER_NAME_GROUND };
+            safe.colliRay = 0.2f;
+        }
+        return guy;
+    }
+
+    /// <summary>A clip of four blank frames: the art is missing.</summary>
+    private static AnimSprite.Clip Clip(string name, bool loop)
+    {
+        return new AnimSprite.Clip { name = name, loop = loop, frames = Enumerable.Range(0, 4).Select(i => new AnimSprite.Frame()).ToArray() };
     }
 
     public static Menu AddMenu(string name)

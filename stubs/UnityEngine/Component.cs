@@ -76,6 +76,11 @@ namespace UnityEngine
             owner.SendMessage(methodName, value, options);
         }
 
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            owner.SendMessage(methodName, null, options);
+        }
+
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             owner.BroadcastMessage(methodName, value, options);
