@@ -11,6 +11,7 @@ using Calretro.Game.Gui.MobileGUI.MainMenu.CentralOptions;
 using Calretro.Game.Gui.MobileGUI.MainMenu.Options;
 using Calretro.Game.Gui.MobileGUI.MainMenu.StateSelected;
 using Calretro.Game.Inputs;
+using Calretro.Game.Inputs.VControl;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Music;
 using Calretro.Game;
@@ -124,6 +125,7 @@ public static class Scenes
         new GameObject("Music").AddComponent<MusicStarter>();
         new GameObject("Spadowa").AddComponent<Spadowa>();
         Hud();
+        TouchControls();
         Ground("Ground", new Vector2(10f, -0.5f), new Vector2(40f, 1f));
         Ground("Ledge", new Vector2(14f, 3.5f), new Vector2(6f, 1f));
         Coin(new Vector2(3f, 0.8f), 1);
@@ -155,6 +157,27 @@ public static class Scenes
         var hud = new GameObject("GUI");
         Label(hud.transform, "UI_Cash");
         return hud.AddComponent<GUIManager>();
+    }
+
+    /// <summary>The on-screen buttons of the touch controls, on a canvas that touches reach.</summary>
+    public static VControl TouchControls()
+    {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var canvas = new GameObject("Canvas");
+        canvas.AddComponent<GraphicRaycaster>();
+        var control = new GameObject("VControl");
+        control.transform.SetParent(canvas.transform);
+        var types = new[] { VButton.TypesButton.left, VButton.TypesButton.right, VButton.TypesButton.jump, VButton.TypesButton.fire, VButton.TypesButton.throwGun };
+        for (int i = 0; i < types.Length; i++)
+        {
+            var button = new GameObject("V_" + types[i]);
+            button.AddComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f);
+            button.transform.SetParent(control.transform);
+            button.transform.position = new Vector3(100f + 150f * i, 100f, 0f);
+            button.AddComponent<Image>();
+            button.AddComponent<VButton>().type = types[i];
+        }
+        return control.AddComponent<VControl>();
     }
 
     private static Text Label(Transform parent, string name)

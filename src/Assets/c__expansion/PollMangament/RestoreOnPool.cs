@@ -60,7 +60,7 @@ namespace Calretro.Game.PoolMngr {
 					saveUnit.transform.localPosition = findUnit.localPosition;
 					saveUnit.transform.localRotation = findUnit.localRotation;
 					
-					saveUnit.transform.parent = unitParent;
+					saveUnit.transform.SetParent (unitParent, false);
 					saveUnit.name = findUnit.name;
 					
 					return true;
