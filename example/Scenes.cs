@@ -156,7 +156,22 @@ public static class Scenes
     {
         var hud = new GameObject("GUI");
         Label(hud.transform, "UI_Cash");
+        Points(hud.transform, "UI_Boots", "_jumps", "");
+        Points(hud.transform, "UI_Grenade", "_granade", "f");
+        Points(hud.transform, "UI_Fuel", "_fuel", "f");
         return hud.AddComponent<GUIManager>();
+    }
+
+    /// <summary>A HUD panel with ten points named prefix1 to prefix10, shown one for each unit counted.</summary>
+    private static void Points(Transform parent, string name, string pointsName, string prefix)
+    {
+        var panel = new GameObject(name);
+        panel.transform.SetParent(parent);
+        panel.AddComponent<Animator>();
+        var points = new GameObject(pointsName).transform;
+        points.SetParent(panel.transform);
+        for (int i = 1; i <= 10; i++)
+            new GameObject(prefix + i).transform.SetParent(points);
     }
 
     /// <summary>The on-screen buttons of the touch controls, on a canvas that touches reach.</summary>

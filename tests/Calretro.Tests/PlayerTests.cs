@@ -119,6 +119,36 @@ namespace Calretro.Tests
             Assert.True(guy.IsControlFire);
         }
 
+        private static int Shown(string points)
+        {
+            int shown = 0;
+            foreach (Transform point in GameObject.Find("GUI/" + points).transform)
+                shown += point.gameObject.activeSelf ? 1 : 0;
+            return shown;
+        }
+
+        [Fact]
+        public void TheHudShowsJumpsGrenadesAndFuelAsTheyChange()
+        {
+            StartLevel();
+            GUIManager hud = SingleTemp<GUIManager>.instance;
+
+            hud.SetShoes(guy, true, 4);
+            hud.SetGrenadeCount(guy, 3);
+            hud.SetFuelCount(guy, 7);
+            Assert.Equal(4, Shown("UI_Boots/_jumps"));
+            Assert.Equal(3, Shown("UI_Grenade/_granade"));
+            Assert.Equal(7, Shown("UI_Fuel/_fuel"));
+            Assert.True(GameObject.Find("GUI/UI_Fuel").GetComponent<Animator>().GetBool("isFuel"));
+
+            hud.SetShoesJumpCount(guy, 1);
+            hud.SetGrenadeCount(guy, 0);
+            hud.SetFuelCount(guy, 0);
+            Assert.Equal(1, Shown("UI_Boots/_jumps"));
+            Assert.Equal(0, Shown("UI_Grenade/_granade"));
+            Assert.False(GameObject.Find("GUI/UI_Fuel").GetComponent<Animator>().GetBool("isFuel"));
+        }
+
         [Fact]
         public void WalksByTheBoundKeysAtItsSpeedAndCollectsCoins()
         {
