@@ -224,6 +224,7 @@ public static class Scenes
             .Select(t => new GuySoundsFx.AudioUnitGuy { type = t, clip = new AudioClip { name = t.ToString() }, pinchMin = 1f, pinchMax = 1f }).ToArray();
         var guy = go.AddComponent<Guy>();
         guy.feet = new Feet(new Vector2(-0.3f, -0.5f), new Vector2(0.3f, -0.5f), 0.3f);
+        Equipment.Add(go);
 
         var climb = new GameObject("climb");
         climb.transform.SetParent(go.transform, false);
