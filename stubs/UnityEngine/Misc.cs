@@ -137,6 +137,7 @@ namespace UnityEngine
         public float volume { get; set; }
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot { get; private set; }
+        public float lastOneShotVolume { get; private set; }
 
         public AudioSource()
         {
@@ -157,6 +158,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             lastOneShot = clip;
+            lastOneShotVolume = volumeScale;
         }
     }
 
@@ -182,6 +184,12 @@ namespace UnityEngine
         public void SetFloat(string propertyName, float value)
         {
             properties[propertyName] = value;
+        }
+
+        public float GetFloat(string propertyName)
+        {
+            object value;
+            return properties.TryGetValue(propertyName, out value) && value is float ? (float)value : 0f;
         }
     }
 
