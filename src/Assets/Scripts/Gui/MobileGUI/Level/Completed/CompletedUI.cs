@@ -93,7 +93,6 @@ namespace Calretro.Game.Gui.MobileGUI.Level.Completed
 
         protected IEnumerator<bool> StGotoNextLevel()
         {
-            SingleDontDestroy<MapManager>.instance.FinishLevel();
             anim.SetBool("Guy_Completed", false);
 
             do
