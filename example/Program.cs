@@ -37,6 +37,13 @@ public static class Program
         Host.Hold(KeyCode.RightArrow, 1.2f);
         Host.Press(KeyCode.Z);
         Host.Run(1f);
+        Host.Hold(KeyCode.RightArrow, 3.5f);
+        Host.Run(1f);
+        Console.WriteLine("result: coins " + Host.Text("Completed/cash/count") + ", blueprints " + Host.Text("Completed/blueprints/count")
+            + "; saved record of level_1: " + MapManager.instance.GetLevel("level_1").coins + " coins");
+        Host.Click("Continue");
+        Host.Run(1f);
+        Console.WriteLine("saved record of level_1: " + MapManager.instance.GetLevel("level_1").coins + " coins");
 
         Host.Press(KeyCode.F5);
         Host.Run(0.1f);
@@ -84,16 +91,32 @@ public static class Host
     public static void PlayControllers()
     {
         foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>())
-            a.Play(a.GetBool("start") ? "fade_in_menu_on" : a.GetBool("IsOpen") ? "Open" : "Closed");
+        {
+            AnimatorStateInfo state = a.GetCurrentAnimatorStateInfo(0);
+            if (a.GetBool("Guy_Completed"))
+                a.Play("Fade_complete_wait");
+            else if (a.GetBool("Guy_Into_Teleport"))
+                a.Play("Fade_skip_wait");
+            else if (state.IsName("Fade_complete_wait") || state.IsName("Fade_complete_out"))
+                a.Play("Fade_complete_out");
+            else
+                a.Play(a.GetBool("start") ? "fade_in_menu_on" : a.GetBool("IsOpen") ? "Open" : "Closed");
+        }
     }
 
     /// <summary>Clicks the button of the open menu that bears this name.</summary>
     public static void Click(string name)
     {
-        Button button = UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name && b.GetComponentInParent<Menu>().IsOpen);
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name && (b.GetComponentInParent<Menu>() == null || b.GetComponentInParent<Menu>().IsOpen));
         Console.WriteLine("click " + name);
         ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         Run(0.5f);
+    }
+
+    /// <summary>The text shown by the object at this path.</summary>
+    public static string Text(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
     }
 
     /// <summary>Holds a key down for the given seconds.</summary>

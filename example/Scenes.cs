@@ -21,6 +21,10 @@ using Calretro.Game.SaveDatas.Shop;
 using Calretro.Game.Units.CollectGift;
 using Calretro.Game.Units.Player;
 using Calretro.Game.Units.Player.Climb;
+using Calretro.Game.Units.Player.Guns;
+using Calretro.Game.Units.Teleports;
+using Calretro.Game.Gui.MobileGUI.Level.Completed;
+using Calretro.Game.Gui.SingleScene.LevelCompleted;
 
 public static class Scenes
 {
@@ -28,7 +32,8 @@ public static class Scenes
     {
         Engine.RegisterScene("boot", Boot);
         Engine.RegisterScene("menu_main", MainMenu);
-        Engine.RegisterScene("level_1", Level);
+        Engine.RegisterScene("level_1", () => Level("level_2"));
+        Engine.RegisterScene("level_2", () => Level("menu_main"));
     }
 
     /// <summary>The first scene: the managers that live through every scene, and a splash that moves on to the menu.</summary>
@@ -119,9 +124,9 @@ public static class Scenes
     }
 
     /// <summary>A level: ground with a ledge, coins, the HUD, the pool, its music, the developer key that reloads it, and the player.</summary>
-    public static void Level()
+    public static void Level(string nextLevel)
     {
-        new GameObject("PoolManager").AddComponent<PoolManager>().items = new PoolManager.PoolItem[0];
+        new GameObject("PoolManager").AddComponent<PoolManager>().items = Equipment.Pool();
         new GameObject("Music").AddComponent<MusicStarter>();
         new GameObject("Spadowa").AddComponent<Spadowa>();
         Hud();
@@ -130,7 +135,43 @@ public static class Scenes
         Ground("Ledge", new Vector2(14f, 3.5f), new Vector2(6f, 1f));
         Coin(new Vector2(3f, 0.8f), 1);
         Coin(new Vector2(5f, 0.8f), 2);
+        Exit(new Vector2(24f, 0.8f), nextLevel, Completed());
         Player(new Vector2(0f, 0.8f));
+    }
+
+    /// <summary>The exit of a level, which ends the level when the player walks in.</summary>
+    public static TeleBetweenLevels Exit(Vector2 position, string nextLevel, Animator fade)
+    {
+        var exit = new GameObject("Exit").AddComponent<TeleBetweenLevels>();
+        exit.transform.position = position;
+        exit.area = new Vector2(1f, 2f);
+        exit.nextSceneName = nextLevel;
+        exit.fade = fade;
+        return exit;
+    }
+
+    /// <summary>The result screen of a level: coins, the gun found and the blueprint parts of this run, with its Menu and Continue buttons.</summary>
+    public static Animator Completed()
+    {
+        var screen = new GameObject("Completed");
+        screen.AddComponent<RectTransform>();
+        var fade = screen.AddComponent<Animator>();
+        var completed = screen.AddComponent<CompletedUI>();
+        Label(screen.transform, "cash").transform.parent.gameObject.AddComponent<UICompleteCash>();
+        var weapons = new GameObject("weapons");
+        weapons.transform.SetParent(screen.transform);
+        weapons.AddComponent<Animator>();
+        foreach (string gun in Enum.GetNames(typeof(GunsList)))
+        {
+            var view = new GameObject(gun);
+            view.transform.SetParent(weapons.transform);
+            view.SetActive(false);
+        }
+        weapons.AddComponent<UICompleteWeapons>();
+        Label(screen.transform, "blueprints").transform.parent.gameObject.AddComponent<UICompleteBlueprints>();
+        AddButton(screen.transform, "Menu", completed.OnButtonMenu);
+        AddButton(screen.transform, "Continue", completed.OnButtonContinue);
+        return fade;
     }
 
     public static GameObject Ground(string name, Vector2 position, Vector2 size)
@@ -199,7 +240,7 @@ public static class Scenes
     {
         var panel = new GameObject(name);
         panel.transform.SetParent(parent);
-        var count = new GameObject("_count");
+        var count = new GameObject(name == "UI_Cash" ? "_count" : "count");
         count.transform.SetParent(panel.transform);
         return count.AddComponent<Text>();
     }

@@ -28,6 +28,8 @@ namespace Calretro.Game.Units.Player {
         public class Data {
             public string guyName;
             public int guyId;
+            public string gunNameA;
+            public string gunNameB;
         }
 
         public static readonly string DATA_PROPERTIES = "Data/player";
@@ -58,7 +60,12 @@ namespace Calretro.Game.Units.Player {
         public bool IsClimb { get { return currentHold != null && currentHold.IsClimb; } }
         public bool isStIdleOrRes { get { return mgAnims.CurrentState == GuyAnim.States.idle || isTryResurrectSomeone; } }
         public int id { get { return mgMultiContainer != null ? mgMultiContainer.playerNumber : 0; } }
-        public Data data { get { return new Data { guyName = name, guyId = id }; } }
+        public Data data {
+            get {
+                return new Data { guyName = name, guyId = id,
+                    gunNameA = mgGuns != null ? mgGuns.ActiveGunNameA : null, gunNameB = mgGuns != null ? mgGuns.ActiveGunNameB : null };
+            }
+        }
 
         public bool IsControlFire { get { return Control(c => c.IsShoot, v => v.isShoot); } }
         public bool IsControlJump { get { return Control(c => c.IsJump, v => v.isJump); } }
@@ -250,7 +257,8 @@ namespace Calretro.Game.Units.Player {
                 !IsGrounded ? (body.velocity.y > 0f ? GuyAnim.States.jump : GuyAnim.States.fall) :
                 ControlHorizontal != 0f ? GuyAnim.States.move : GuyAnim.States.idle;
 
-            if(state == mgAnims.CurrentState && !mgAnims.isEndAnimation)
+            // the knife's and the grenade's clips play once: their end is what ends the stab or the throw
+            if(state == mgAnims.CurrentState && (!mgAnims.isEndAnimation || state == GuyAnim.States.knife || state == GuyAnim.States.grenade))
                 return;
 
             switch(state) {
@@ -274,6 +282,11 @@ namespace Calretro.Game.Units.Player {
                 return;
             }
             StartCoroutine(Die());
+        }
+
+        public override void OnInstancKill(HitMessage hitMsg) {
+            if(!isDie)
+                StartCoroutine(Die());
         }
 
         public void OnBoxHitMe() {
@@ -336,6 +349,10 @@ namespace Calretro.Game.Units.Player {
         /// </summary>
         public void OnResulection(Vector2 position, Data data, int grenadeCurrentThrow) {
             tme.position = position;
+            if(data.gunNameA != null)
+                mgGuns.ActiveGunNameA = data.gunNameA;
+            if(data.gunNameB != null)
+                mgGuns.ActiveGunNameB = data.gunNameB;
             if(grenadeCurrentThrow > 0 && mgGrenade != null)
                 mgGrenade.OnTakeGrenades(grenadeCurrentThrow);
             StartCoroutine(Blink());
