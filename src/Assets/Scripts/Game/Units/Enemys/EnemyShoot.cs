@@ -246,6 +246,7 @@ namespace Calretro.Game.Units.Enemys
 
 		protected virtual System.Collections.Generic.IEnumerator<bool> StateShoot()
 		{
+			TurnToGuy();
 			currentShotTime = ResetShootTime;
 			Shoot(shootPoint.position, ShootPointDirection);
 
