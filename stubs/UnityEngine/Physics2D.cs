@@ -177,10 +177,13 @@ namespace UnityEngine
                 {
                     body.velocity += gravity * (body.gravityScale * dt);
                 }
-                body.position += body.velocity * dt;
-                if (!body.isKinematic)
+                for (int i = 0, moves = body.isKinematic ? 1 : Moves(body, colliders, dt); i < moves; i++)
                 {
-                    Resolve(body, colliders);
+                    body.position += body.velocity * (dt / moves);
+                    if (!body.isKinematic)
+                    {
+                        Resolve(body, colliders);
+                    }
                 }
             }
             UpdateTriggers(colliders);
@@ -191,6 +194,22 @@ namespace UnityEngine
             triggerPairs.Clear();
             gravity = defaultGravity;
             Physics.gravity = new Vector3(0f, -9.81f, 0f);
+        }
+
+        // A step in shorter moves, none longer than the half size of the body's smallest solid shape, so that a fast
+        // body stops at a thin collider or in a corner instead of passing through (Box2D stops it at the contact).
+        private static int Moves(Rigidbody2D body, List<Collider2D> colliders, float dt)
+        {
+            float size = float.PositiveInfinity;
+            foreach (Collider2D collider in colliders.Where(c => !c.isTrigger && ReferenceEquals(c.attachedRigidbody, body)))
+            {
+                foreach (Shape2D s in Shapes(collider).Where(s => !s.isSegment))
+                {
+                    size = Mathf.Min(size, Mathf.Min(s.extents.x, s.extents.y) + s.radius);
+                }
+            }
+            float distance = (body.velocity * dt).magnitude;
+            return size > 0f && !float.IsInfinity(size) && distance > size ? Mathf.CeilToInt(distance / size) : 1;
         }
 
         // Pushes the body out of the solid colliders of other bodies and of static objects, the deepest

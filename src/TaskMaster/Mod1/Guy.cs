@@ -89,6 +89,15 @@ namespace Calretro.Game.Units.Player {
         private float jumpStart, gripTime, gravityScale;
         private bool wasJump, wasGrounded;
 
+        public override bool pause {
+            get { return base.pause; }
+            set {
+                if(value) body.Sleep();
+                else body.WakeUp();
+                base.pause = value;
+            }
+        }
+
         #region Unity
         public override void Awake() {
             base.Awake();

@@ -100,7 +100,7 @@ namespace Calretro.Game.Camera
 					var cam_dis	= pl_pos + backupZPosition;
 					var clamp_pos	= zone.DisplacementCamera(cam_pos) + cam_dis - cam_pos;
 					var m			= clamp_pos * 0.095f + pl_ve * 0.01f;
-					return (Vector3)zone.Clamp(m);
+					return (Vector3)zone.Clamp(CheckOrYouAreClamZone(m));
 				}
 				return Vector3.zero;
 			}
