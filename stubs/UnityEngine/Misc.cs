@@ -227,7 +227,15 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices { get; set; }
+        private Vector3[] _vertices = new Vector3[0];
+
+        // Copied in and out, as in Unity: a change to the returned array reaches the mesh only when set back.
+        public Vector3[] vertices
+        {
+            get { return (Vector3[])_vertices.Clone(); }
+            set { _vertices = (Vector3[])value.Clone(); }
+        }
+
         public Vector2[] uv { get; set; }
         public int[] triangles { get; set; }
 
