@@ -7,6 +7,7 @@ using Calretro.Game.Gui.SingleScene.Pause;
 using Calretro.Game.Singleton;
 using Calretro.Game.Unit;
 using Calretro.Game.Units.Player;
+using Calretro.Game.Units.Teleports;
 using Calretro.Game.ZoneLimit;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -271,6 +272,31 @@ namespace Calretro.Tests
             Vector3 moved = cam.position - camStart;
             Assert.Equal(moved.x * 0.8f, bg.transform.position.x - bgStart.x, 3);
             Assert.Equal(moved.y * 0.5f, bg.transform.position.y - bgStart.y, 3);
+        }
+
+        [Fact]
+        public void ATeleportTakesThePlayerAndTheCameraToItsOtherPoint()
+        {
+            StartLevel(() =>
+            {
+                Camera();
+                var teleport = new GameObject("Teleport").AddComponent<TeleBetweenPoints>();
+                teleport.trigger = new TeleBetweenPoints.Trigger { size = new Vector2(1f, 2f), position = new Vector2(0f, 0.8f) };
+                teleport.guyTeleportPosition = new Vector2(15f, 0.8f);
+                teleport.cameraTeleportPosition = new Vector2(15f, 6f);
+                teleport.activeTeleportKeyUp = true;
+                teleport.fade = teleport.gameObject.AddComponent<Animator>();
+            });
+
+            Engine.Press(KeyCode.UpArrow);
+            for (int frame = 0; frame < 30; frame++)
+            {
+                Host.PlayControllers();
+                Engine.Step();
+            }
+
+            Assert.Equal(15f, guy.transform.position.x, 1);
+            Assert.Equal(15f, cam.position.x, 1);
         }
 
         [Fact]
