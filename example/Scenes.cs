@@ -25,6 +25,17 @@ using Calretro.Game.Units.Player.Guns;
 using Calretro.Game.Units.Teleports;
 using Calretro.Game.Gui.MobileGUI.Level.Completed;
 using Calretro.Game.Gui.SingleScene.LevelCompleted;
+using Calretro.Game.ContainerMulti;
+using Calretro.Game.Gui.Multiplayer;
+using Calretro.Game.Gui.Multiplayer.ModeOptions;
+using Calretro.Game.Gui.Multiplayer.ModeOptions.XML;
+using Calretro.Game.Gui.Multiplayer.PointsCount;
+using Calretro.Game.Gui.MultiScene;
+using Calretro.Game.Gui.MultiScene.Winner;
+using Calretro.Game.Respawn;
+using Calretro.Game.Gui.CoOp;
+using Calretro.Game.Units.Boxs;
+using Calretro.Game.Units.Player.Resurrect;
 
 public static class Scenes
 {
@@ -34,6 +45,12 @@ public static class Scenes
         Engine.RegisterScene("menu_main", MainMenu);
         Engine.RegisterScene("level_1", () => Level("level_2"));
         Engine.RegisterScene("level_2", () => Level("menu_main"));
+        Engine.RegisterScene("menu_multiplayer", MultiplayerMenu);
+        Engine.RegisterScene("menu_multiplayer_stage", MultiplayerStage);
+        Engine.RegisterScene("versus_1", Versus);
+        Engine.RegisterScene("menu_coop", CoOpMenu);
+        Engine.RegisterScene("coop_1", () => CoOpLevel("coop_2", true));
+        Engine.RegisterScene("coop_2", () => CoOpLevel("coop_1", false));
     }
 
     /// <summary>The first scene: the managers that live through every scene, and a splash that moves on to the menu.</summary>
@@ -284,6 +301,210 @@ public static class Scenes
         }
         return guy;
     }
+
+    #region Versus
+
+    /// <summary>The versus lobby: four slots that players join with their jump key, each picking one of four characters, and the countdown.</summary>
+    public static void MultiplayerMenu()
+    {
+        var manager = new GameObject("MenuManager");
+        Child(manager.transform, "FADE_IN_menu").AddComponent<Animator>();
+        Menu versus = AddMenu("Versus");
+        GameObject counter = Child(Child(versus.transform, "a2_back_down").transform, "counter");
+        for (int i = 0; i < 3; i++)
+            Child(counter.transform, i.ToString());
+        counter.AddComponent<Countdown>();
+        GameObject players = Child(versus.transform, "Players");
+        for (int p = 0; p < 4; p++)
+        {
+            Transform slot = Child(players.transform, "P" + (p + 1)).transform;
+            Transform choose = Child(slot, "choose").transform, selected = Child(slot, "selected").transform;
+            for (int c = 0; c < 4; c++)
+            {
+                Child(choose, c.ToString());
+                Child(selected, c.ToString()).SetActive(false);
+            }
+            Child(slot, "arrowL").AddComponent<Image>();
+            Child(slot, "arrowR").AddComponent<Image>();
+            slot.gameObject.AddComponent<UIPlayerChoose>().playerIndex = p;
+        }
+        players.AddComponent<UIPlayersManager>().panelMenu = versus.GetComponent<Animator>();
+        manager.AddComponent<MenuManager>().currentMenu = versus;
+    }
+
+    /// <summary>The versus stage menu: the wins of each player on a stage, the options of deathmatch and race, and the stage's button.</summary>
+    public static void MultiplayerStage()
+    {
+        new GameObject("FADE_IN_menu").AddComponent<Animator>();
+        var options = new GameObject("Mode_Options");
+        options.AddComponent<Animator>();
+        foreach (MatchTypes type in new[] { MatchTypes.death, MatchTypes.race })
+        {
+            Transform match = Child(options.transform, type.ToString()).transform;
+            ModeUnit(match, "1", Mode.PROP_NAME_KNIFE, "True", "False");
+            ModeUnit(match, "2", Mode.PROP_NAME_GRENADE, "True", "False");
+            ModeUnit(match, "3", Mode.PROP_NAME_BEST_OFF, "3", "5", "10");
+            ModeUnit(match, "go", "go", "go");
+            match.gameObject.AddComponent<UIModeMatch>().type = type;
+        }
+        var modes = options.AddComponent<UIModeOptions>();
+
+        var wins = new GameObject("PointsOnLevel");
+        Child(wins.transform, "border top").transform.localPosition = new Vector3(0f, 100f, 0f);
+        Child(wins.transform, "border down");
+        Transform texts = Child(wins.transform, "Points").transform;
+        for (int p = 0; p < 4; p++)
+        {
+            Child(wins.transform, "column " + p).AddComponent<ColumnView>().playerId = p;
+            Child(texts, p.ToString()).AddComponent<Text>();
+        }
+        var points = wins.AddComponent<PointsOnLevel>();
+        // the stage's button: the stage to load, its wins and the options of its match
+        AddButton(new GameObject("Stages").transform, "versus_1", () =>
+        {
+            ContainerMulitPlayer.instance.SetMultiLevel("versus_1");
+            points.OnShowStatisticOnLevel("versus_1");
+            modes.OnShowMatch(MatchTypes.death);
+        });
+    }
+
+    private static void ModeUnit(Transform match, string name, string mode, params string[] values)
+    {
+        GameObject unit = Child(match, name);
+        unit.AddComponent<Image>();
+        foreach (string value in values)
+            Child(unit.transform, value);
+        unit.AddComponent<UIModeUnit>().nameMode = mode;
+    }
+
+    /// <summary>A deathmatch stage: ground, five respawn points with the prefab of each character, the match options, the HUD and each player's kills.</summary>
+    public static void Versus()
+    {
+        GameObject explo = Engine.Prefab(new GameObject("spawn_explo"));
+        new GameObject("PoolManager").AddComponent<PoolManager>().items = Equipment.Pool().Concat(new[] { new PoolManager.PoolItem { prefab = explo, count = 4 } }).ToArray();
+        Hud();
+        new GameObject("Modes").AddComponent<UnlockKnifeAndGrenade>().type = MatchTypes.death;
+        Ground("Ground", new Vector2(0f, -0.5f), new Vector2(40f, 1f));
+        var respawn = new GameObject("Respawn");
+        string[] points = { "1", "2", "3", "-4", "-5" };
+        for (int i = 0; i < points.Length; i++)
+            Child(respawn.transform, points[i]).transform.position = new Vector3(-16f + 8f * i, 0.8f, 0f);
+        respawn.AddComponent<Respawn>().multiPlayers = Enumerable.Range(0, 4).Select(i => VersusPlayer(i, explo)).ToArray();
+
+        var hud = new GameObject("GUI_MP");
+        for (int p = 1; p <= 4; p++)
+        {
+            GameObject panel = Child(hud.transform, "UIMP_P" + p), kills = Child(panel.transform, "kills");
+            for (int k = 1; k <= 10; k++)
+                Child(kills.transform, k.ToString());
+            kills.AddComponent<KillsCounter>();
+            panel.AddComponent<GUIMPlayer>();
+        }
+        GameObject end = Child(hud.transform, "UIMP_DM_End");
+        for (int p = 0; p < 4; p++)
+            Child(end.transform, p.ToString()).SetActive(false);
+        end.AddComponent<GUIMPWinner>();
+        hud.AddComponent<GUIMPManager>();
+    }
+
+    /// <summary>A character of versus as its prefab holds it: the player, whose knife hits players, with its spawn effect.</summary>
+    private static GameObject VersusPlayer(int id, GameObject explo)
+    {
+        Guy guy = Player(Vector2.zero);
+        guy.name = "Guy " + id;
+        guy.GetComponentInChildren<Knife>().layersHit = new[] { LayersManager.LAYER_NAME_PLAYER };
+        guy.gameObject.AddComponent<RespawnPlayerShow>().explo = explo;
+        return Engine.Prefab(guy.gameObject);
+    }
+
+    private static GameObject Child(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    #endregion
+
+    #region Co-op
+
+    /// <summary>The main menu with a Co-op button that opens the co-op menu: four slots that players join with their jump key, and the co-op levels.</summary>
+    public static void CoOpMenu()
+    {
+        MainMenu();
+        Menu coop = AddMenu("CoOp");
+        AddButton(GameObject.Find("Central").transform, "Co-op", () => MenuManager.instance.ShowMenu(coop));
+        Transform panel = Child(coop.transform, "Panel").transform;
+        GameObject players = Child(panel, "Players");
+        CoOpPlayerSelected[] slots = Enumerable.Range(1, 4).Select(p => Child(players.transform, "P" + p).AddComponent<CoOpPlayerSelected>()).ToArray();
+        for (int p = 0; p < 4; p++)
+        {
+            for (int c = 0; c < 4; c++)
+                Child(slots[p].transform, c.ToString()).SetActive(false);
+            slots[p].playerNumber = p + 1;
+            slots[p].nextSelect = p < 3 ? slots[p + 1] : null;
+        }
+        players.AddComponent<CoOpPlayers>();
+        GameObject levels = Child(panel, "Levels"), scrolled = Child(levels.transform, "scrolled");
+        CoOpLevelSelect up = null;
+        foreach (string level in new[] { "coop_1", "coop_2" })
+        {
+            var entry = Child(scrolled.transform, level).AddComponent<CoOpLevelSelect>();
+            Child(entry.transform, "selected").SetActive(false);
+            entry.levelName = level;
+            if ((entry.upSelect = up) != null)
+                up.downSelect = entry;
+            up = entry;
+        }
+        levels.AddComponent<CoOpLevels>();
+    }
+
+    /// <summary>A co-op level: ground, coins, a revive box, the co-op HUD, the respawn points where the party spawns (a prefab for each
+    /// character, with its cloner) and the exit: the quiet one keeps the loot for the next level, the other saves the run.</summary>
+    public static void CoOpLevel(string nextLevel, bool quiet)
+    {
+        GameObject cloner = Engine.Prefab(new GameObject("cloner"));
+        cloner.AddComponent<SpriteRenderer>();
+        new GameObject("PoolManager").AddComponent<PoolManager>().items = Equipment.Pool().Concat(new[] { new PoolManager.PoolItem { prefab = cloner, count = 2 } }).ToArray();
+        var hud = new GameObject("GUI");
+        Label(hud.transform, "UI_Cash");
+        for (int p = 1; p <= 4; p++)
+        {
+            GameObject player = Child(hud.transform, p.ToString());
+            Child(player.transform, "cloner").SetActive(false);
+            Child(player.transform, "die").SetActive(false);
+        }
+        hud.AddComponent<Calretro.Game.Gui.CoOp.GameUI.UIPlayersManager>();
+        Ground("Ground", new Vector2(10f, -0.5f), new Vector2(40f, 1f));
+        Coin(new Vector2(3f, 0.8f), 1);
+        Coin(new Vector2(5f, 0.8f), 2);
+        Equipment.Pickup<BoxResurrection>(new Vector2(2f, 0.8f));
+        var respawn = new GameObject("Respawn");
+        for (int i = 1; i <= 4; i++)
+            Child(respawn.transform, i.ToString()).transform.position = new Vector3(2f * i - 8f, 0.8f, 0f);
+        var r = respawn.AddComponent<Respawn>();
+        r.isCoOp = true;
+        r.multiPlayers = Enumerable.Range(0, 4).Select(i => CoOpPlayer(i, cloner)).ToArray();
+        var exit = (TeleBetweenLevels)new GameObject("Exit").AddComponent(quiet ? typeof(TeleBtwQuietCoOp) : typeof(TeleBetweenLevelsCoOp));
+        exit.transform.position = new Vector2(24f, 0.8f);
+        exit.area = new Vector2(1f, 2f);
+        exit.nextSceneName = nextLevel;
+        exit.fade = exit.gameObject.AddComponent<Animator>();
+    }
+
+    /// <summary>A character of co-op as its prefab holds it: the player with the cloner that revives a dead one of the party.</summary>
+    private static GameObject CoOpPlayer(int id, GameObject cloner)
+    {
+        Guy guy = Player(Vector2.zero);
+        guy.name = "Guy " + id;
+        GameObject resurrector = Child(guy.transform, "resurrector"), views = Child(resurrector.transform, "views");
+        Child(views.transform, "loaded").SetActive(false);
+        Child(views.transform, "used").SetActive(false);
+        resurrector.AddComponent<Resurrector>().clonerUnit = cloner;
+        return Engine.Prefab(guy.gameObject);
+    }
+
+    #endregion
 
     /// <summary>A clip of four blank frames: the art is missing.</summary>
     private static AnimSprite.Clip Clip(string name, bool loop)

@@ -7,6 +7,7 @@ using Calretro.Game.Unit;
 using Calretro.Game.Hit;
 using Calretro.Game.Fx;
 using Calretro.Game.Gui;
+using Calretro.Game.Gui.MultiScene;
 using Calretro.Game.Camera;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.VControl;
@@ -134,6 +135,11 @@ namespace Calretro.Game.Units.Player {
                 SingleTemp<GUIManager>.instance.GuySayHello(this);
             if(SingleTemp<CameraLookPlayer>.instance != null)
                 SingleTemp<CameraLookPlayer>.instance.OnNewPlayerAdd(this);
+            if(mgMultiContainer != null && SingleTemp<GUIMPManager>.instance != null) {
+                SingleTemp<GUIMPManager>.instance[id].playerId = id;
+                SingleTemp<GUIMPManager>.instance[id].gameObject.SetActive(true);
+            }
+            SendMessage("OnShowExplo", SendMessageOptions.DontRequireReceiver);
         }
 
         public void Update() {
@@ -290,6 +296,9 @@ namespace Calretro.Game.Units.Player {
                 mgHelmet.OnHit();
                 return;
             }
+            Guy killer = hitMsg.ParentSender != null ? hitMsg.ParentSender.GetComponent<Guy>() : null;
+            if(killer != null && killer != this)
+                killer.OnBulletHItSomething(this);
             StartCoroutine(Die());
         }
 
@@ -304,6 +313,7 @@ namespace Calretro.Game.Units.Player {
 
         /// <summary>
         /// Dies, then comes back at the level's respawn point, or the level loads again (at its checkpoint, if one was passed).
+        /// In co-op it waits for a living player of the party to revive it; when none lives, the level loads again.
         /// </summary>
         private IEnumerator Die() {
             isDie = true;
@@ -320,6 +330,12 @@ namespace Calretro.Game.Units.Player {
 
             yield return new WaitForSeconds(dieTime);
 
+            if(SingleTemp<Respawn.Respawn>.instance != null && SingleTemp<Respawn.Respawn>.instance.isCoOp) {
+                if(!Array.Exists(FindObjectsOfType<Guy>(), g => !g.isDie))
+                    FxLoaderView.LoadScene(FxLoaderView.currentLevelName);
+                yield break;
+            }
+
             Respawn.RespawnPoint point = null;
             while(SingleTemp<Respawn.Respawn>.instance != null && (point = SingleTemp<Respawn.Respawn>.instance.RandomPoint(gameObject)) == null)
                 yield return null;
@@ -333,6 +349,14 @@ namespace Calretro.Game.Units.Player {
             ComeBack();
         }
 
+        /// <summary>
+        /// Comes back where a living player of the party revived it (co-op).
+        /// </summary>
+        public override void OnResurrection() {
+            if(isDie)
+                ComeBack();
+        }
+
         private void ComeBack() {
             isDie = false;
             body.gravityScale = gravityScale;
@@ -340,6 +364,7 @@ namespace Calretro.Game.Units.Player {
             sprite.enabled = true;
             if(SingleTemp<CameraLookPlayer>.instance != null)
                 SingleTemp<CameraLookPlayer>.instance.OnAddPlayer(this);
+            SendMessage("OnShowExplo", SendMessageOptions.DontRequireReceiver);
             StartCoroutine(Blink());
         }
 
@@ -393,9 +418,15 @@ namespace Calretro.Game.Units.Player {
         }
 
         /// <summary>
-        /// Told by a weapon of this player that it hit another player.
+        /// Told by a weapon of this player that it killed another player: in versus the kill counts, and at the best-of count the match ends.
         /// </summary>
         public void OnBulletHItSomething(Guy other) {
+            GUIMPManager mp = SingleTemp<GUIMPManager>.instance;
+            if(mp == null || mgMultiContainer == null)
+                return;
+            mp[id].killsCounter += 1;
+            if(mp[id].isKillsMax)
+                mp.OnShowWinner();
         }
         #endregion
     }

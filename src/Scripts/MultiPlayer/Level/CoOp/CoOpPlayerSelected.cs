@@ -75,6 +75,7 @@ namespace Calretro.Game.Gui.CoOp
             this.playerBackPressed = copyFrom.playerBackPressed;
 
             this.control = copyFrom.control;
+            this.indexSelected = copyFrom.indexSelected;
             this.CopyImg(copyFrom);
             this.state = new States(this.StSelected);
 
@@ -114,7 +115,7 @@ namespace Calretro.Game.Gui.CoOp
             {
                 yield return new WaitForSeconds(0.25f);
             } while (this.control != null ? this.control.IsJump : false);
-            this.isReady = true;
+            this.isReady = this.control != null;
         }
 
         private IEnumerator<bool> StIdle()

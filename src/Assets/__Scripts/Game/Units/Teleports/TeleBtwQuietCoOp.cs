@@ -9,7 +9,7 @@ namespace Calretro.Game.Units.Teleports {
 			Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>
 				.instance.SetMultiLevel(nextSceneName);
 			Game.Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.container = 
-				((GUI.CoOp.GameUI.UIPlayersManager)Game.Singleton.SingleTemp<Game.Gui.GUIManager>.instance).cashCount;
+				((Gui.CoOp.GameUI.UIPlayersManager)Game.Singleton.SingleTemp<Game.Gui.GUIManager>.instance).cashCount;
 			do { yield return true; } while (!isFadeOut);
 			TeleBtwQuietCoOpStarter.OnDestroyStarter();
 			var saveStart = new GameObject("SAVE START BTW COOP");

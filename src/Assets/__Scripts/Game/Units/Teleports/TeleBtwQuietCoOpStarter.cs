@@ -15,8 +15,8 @@ namespace Calretro.Game.Units.Teleports {
 		public string levelName { get { return _levelName; } set { _levelName = value; } }
 
 		public int savedCollectedCoins { get { return _savedCollectedCoins; } }
-		public List<string> savedCollectedWeapons { get { return _savedCollectedWeapons; } }
-		public List<BlueprintCollect> savedCollectedBlueprints { get { return _savedCollectedBlueprints; } }
+		public List<string> savedCollectedWeapons { get { return new List<string>(_savedCollectedWeapons); } }
+		public List<BlueprintCollect> savedCollectedBlueprints { get { return new List<BlueprintCollect>(_savedCollectedBlueprints); } }
 		public bool isSaveStart { get { return isSaved; } }
 
 		public static void OnDestroyStarter() {
