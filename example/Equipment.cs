@@ -47,35 +47,35 @@ public static class Equipment
     public static void Add(GameObject guy)
     {
         Transform t = guy.transform;
-        GameObject guns = Child(t, "guns", Vector3.zero);
+        GameObject guns = Scenes.Child(t, "guns", Vector3.zero);
         Slot(guns.transform, "guns 1");
         Slot(guns.transform, "guns 2");
         guns.AddComponent<TwoManager>();
 
-        GameObject grenades = Child(t, "grenades", Vector3.zero);
-        Child(grenades.transform, "left", new Vector3(-0.5f, 0.5f, 0f));
-        Child(grenades.transform, "right", new Vector3(0.5f, 0.5f, 0f));
+        GameObject grenades = Scenes.Child(t, "grenades", Vector3.zero);
+        Scenes.Child(grenades.transform, "left", new Vector3(-0.5f, 0.5f, 0f));
+        Scenes.Child(grenades.transform, "right", new Vector3(0.5f, 0.5f, 0f));
         var g = grenades.AddComponent<Grenade>();
         g.bullet = GrenadePrefab;
         g.throwSpeed = 6f;
         g.throwSpeedY = 6f;
 
-        GameObject knife = Child(t, "knife", Vector3.zero);
-        Child(knife.transform, "left", new Vector3(-0.6f, 0.1f, 0f));
-        Child(knife.transform, "right", new Vector3(0.6f, 0.1f, 0f));
+        GameObject knife = Scenes.Child(t, "knife", Vector3.zero);
+        Scenes.Child(knife.transform, "left", new Vector3(-0.6f, 0.1f, 0f));
+        Scenes.Child(knife.transform, "right", new Vector3(0.6f, 0.1f, 0f));
         knife.AddComponent<AudioSource>();
         var k = knife.AddComponent<Knife>();
         k.animHit = new Knife.AnimationHit { start = 1, end = 2 };
         k.layersHit = Units;
         k.hitSound = new AudioClip { name = "knife" };
 
-        GameObject jet = Child(t, "jetpack", new Vector3(-0.3f, 0.2f, 0f));
-        Child(jet.transform, "point_smoke", new Vector3(0f, -0.5f, 0f));
-        Child(jet.transform, "i_jetpack", Vector3.zero).AddComponent<SpriteRenderer>();
+        GameObject jet = Scenes.Child(t, "jetpack", new Vector3(-0.3f, 0.2f, 0f));
+        Scenes.Child(jet.transform, "point_smoke", new Vector3(0f, -0.5f, 0f));
+        Scenes.Child(jet.transform, "i_jetpack", Vector3.zero).AddComponent<SpriteRenderer>();
         jet.AddComponent<AudioSource>();
         jet.AddComponent<JetPack>().catchSound = new AudioClip { name = "jetpack" };
 
-        GameObject helmets = Child(t, "helmets", new Vector3(0f, 0.8f, 0f));
+        GameObject helmets = Scenes.Child(t, "helmets", new Vector3(0f, 0.8f, 0f));
         AnimSprite.Clip[] clips = guy.GetComponent<GuyAnim>().clips;
         foreach (string name in Helmets)
             Helmet(helmets.transform, name, clips);
@@ -84,8 +84,8 @@ public static class Equipment
         h.directionThrow = new Vector2(1f, 2f);
         h.hits = new HelmetsManager.Hits { area = new Rect(-0.4f, 0f, 0.8f, 0.4f), power = 1, layers = Units };
 
-        GameObject shoes = Child(t, "shoes", new Vector3(0f, -0.6f, 0f));
-        Child(shoes.transform, "fx", Vector3.zero).SetActive(false);
+        GameObject shoes = Scenes.Child(t, "shoes", new Vector3(0f, -0.6f, 0f));
+        Scenes.Child(shoes.transform, "fx", Vector3.zero).SetActive(false);
         var s = shoes.AddComponent<Shoe>();
         s.hitCount = 3;
         s.hitPower = 1;
@@ -149,7 +149,7 @@ public static class Equipment
         go.transform.position = position;
         var trigger = go.AddComponent<BoxCollider2D>();
         trigger.isTrigger = true;
-        Child(go.transform, sprite, Vector3.zero).AddComponent<SpriteRenderer>();
+        Scenes.Child(go.transform, sprite, Vector3.zero).AddComponent<SpriteRenderer>();
         return go;
     }
 
@@ -160,7 +160,7 @@ public static class Equipment
     /// <summary>A slot of the two: every gun, hidden until the slot holds it.</summary>
     private static void Slot(Transform guns, string name)
     {
-        GameObject slot = Child(guns, name, Vector3.zero);
+        GameObject slot = Scenes.Child(guns, name, Vector3.zero);
         foreach (GunKind kind in Guns)
             AddGun(slot.transform, kind);
         var manager = slot.AddComponent<GunsManager>();
@@ -170,7 +170,7 @@ public static class Equipment
 
     private static void AddGun(Transform slot, GunKind kind)
     {
-        GameObject go = Child(slot, kind.name, Vector3.zero);
+        GameObject go = Scenes.Child(slot, kind.name, Vector3.zero);
         go.SetActive(false);
         go.tag = kind.name;
         Side(go.transform, Gun.SIDE_LEFT, -1f, kind.barrels);
@@ -187,30 +187,30 @@ public static class Equipment
     /// <summary>The side of a gun that fires one way: its sprite with the flash, its barrels and where its shells come out.</summary>
     private static void Side(Transform gun, string name, float side, int barrels)
     {
-        GameObject part = Child(gun, name, Vector3.zero);
-        GameObject sprite = Child(part.transform, GunDirectionPart.GUN_SPRITE, new Vector3(0.4f * side, 0.1f, 0f));
+        GameObject part = Scenes.Child(gun, name, Vector3.zero);
+        GameObject sprite = Scenes.Child(part.transform, GunDirectionPart.GUN_SPRITE, new Vector3(0.4f * side, 0.1f, 0f));
         sprite.AddComponent<SpriteRenderer>();
-        GameObject flash = Child(sprite.transform, "flash", new Vector3(0.4f * side, 0f, 0f));
+        GameObject flash = Scenes.Child(sprite.transform, "flash", new Vector3(0.4f * side, 0f, 0f));
         flash.AddComponent<SpriteRenderer>();
         flash.SetActive(false);
         sprite.AddComponent<GunSprite>();
 
-        GameObject shoot = Child(part.transform, GunDirectionPart.GUN_FIRE_POINT, new Vector3(0.8f * side, 0.1f, 0f));
+        GameObject shoot = Scenes.Child(part.transform, GunDirectionPart.GUN_FIRE_POINT, new Vector3(0.8f * side, 0.1f, 0f));
         shoot.transform.localRotation = side < 0f ? Quaternion.AngleAxis(180f, Vector3.up) : Quaternion.identity;
         for (int i = 1; i < barrels; i++)
-            Child(shoot.transform, "spread " + i, Vector3.zero).transform.localRotation = Quaternion.AngleAxis(i % 2 == 0 ? -10f : 10f, Vector3.forward);
-        Child(part.transform, GunDirectionPart.GUN_SHELL_OUT, new Vector3(0.1f * side, 0.3f, 0f)).transform.localRotation = Quaternion.AngleAxis(30f * side, Vector3.forward);
+            Scenes.Child(shoot.transform, "spread " + i, Vector3.zero).transform.localRotation = Quaternion.AngleAxis(i % 2 == 0 ? -10f : 10f, Vector3.forward);
+        Scenes.Child(part.transform, GunDirectionPart.GUN_SHELL_OUT, new Vector3(0.1f * side, 0.3f, 0f)).transform.localRotation = Quaternion.AngleAxis(30f * side, Vector3.forward);
         part.AddComponent<GunDirectionPart>();
     }
 
     /// <summary>A helmet the player may wear, hidden until taken: a sprite for each side, animated with the player's clips.</summary>
     private static void Helmet(Transform helmets, string name, AnimSprite.Clip[] clips)
     {
-        GameObject helmet = Child(helmets, name, Vector3.zero);
+        GameObject helmet = Scenes.Child(helmets, name, Vector3.zero);
         helmet.SetActive(false);
         foreach (string side in new[] { "left", "right" })
         {
-            GameObject sprite = Child(Child(helmet.transform, side, Vector3.zero).transform, "sprite", Vector3.zero);
+            GameObject sprite = Scenes.Child(Scenes.Child(helmet.transform, side, Vector3.zero).transform, "sprite", Vector3.zero);
             sprite.AddComponent<SpriteRenderer>();
             sprite.AddComponent<AnimSprite>().clips = clips
                 .Select(c => new AnimSprite.Clip { name = c.name, frameTime = c.frameTime, loop = c.loop, frames = c.frames.Select(f => new AnimSprite.Frame()).ToArray() })
@@ -229,7 +229,7 @@ public static class Equipment
             if (bullet != null)
                 return bullet;
             bullet = Engine.Prefab(new GameObject("bullet"));
-            Child(bullet.transform, NormalBullet.BULLET_SPRITE, Vector3.zero).AddComponent<SpriteRenderer>();
+            Scenes.Child(bullet.transform, NormalBullet.BULLET_SPRITE, Vector3.zero).AddComponent<SpriteRenderer>();
             var b = bullet.AddComponent<NormalBullet>();
             b.speed = b.speedMin = 20f;
             b.liveTime = b.liveTimeMin = 1f;
@@ -279,7 +279,7 @@ public static class Equipment
             helmetThrow = Engine.Prefab(new GameObject("helmet_throw"));
             foreach (string name in Helmets)
             {
-                GameObject sprite = Child(helmetThrow.transform, name, Vector3.zero);
+                GameObject sprite = Scenes.Child(helmetThrow.transform, name, Vector3.zero);
                 sprite.AddComponent<SpriteRenderer>();
                 sprite.SetActive(false);
             }
@@ -337,12 +337,4 @@ public static class Equipment
     }
 
     #endregion
-
-    private static GameObject Child(Transform parent, string name, Vector3 localPosition)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = localPosition;
-        return go;
-    }
 }

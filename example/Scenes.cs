@@ -417,10 +417,12 @@ public static class Scenes
         return Engine.Prefab(guy.gameObject);
     }
 
-    private static GameObject Child(Transform parent, string name)
+    /// <summary>A child object at a local place.</summary>
+    public static GameObject Child(Transform parent, string name, Vector3 localPosition = default(Vector3))
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
+        go.transform.localPosition = localPosition;
         return go;
     }
 

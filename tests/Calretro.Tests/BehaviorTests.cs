@@ -22,7 +22,8 @@ namespace Calretro.Tests
             public static EnemyWalkChainsaw Chainsaw(Vector2 position)
             {
                 var enemy = Walker<EnemyWalkChainsaw>("Chainsaw", position, "Data/Behavior/chainsaw",
-                    Clip("idle", true), Clip("walk", true), Clip("walk_slow", true), Clip("fall", true), Clip("attack", true));
+                    ShooterPrefabs.Clip("idle", true), ShooterPrefabs.Clip("walk", true), ShooterPrefabs.Clip("walk_slow", true),
+                    ShooterPrefabs.Clip("fall", true), ShooterPrefabs.Clip("attack", true));
                 enemy.aboveArea = new EnemyWalkAndAbove.AboveArea { center = new Vector2(0f, 2.6f), size = new Vector2(1.6f, 1.6f) };
                 enemy.aboveAreaSecond = new EnemyWalkAndAbove.AboveArea { center = new Vector2(0f, 2.6f), size = new Vector2(3f, 1.6f) };
                 return enemy;
@@ -32,16 +33,17 @@ namespace Calretro.Tests
             public static EnemyThug Thug(Vector2 position)
             {
                 var thug = Walker<EnemyThug>("Thug", position, "Data/Behavior/thug",
-                    Clip("idle", true), Clip("walk", true), Clip("walk_slow", true), Clip("fall", true), Clip("jump", true), Clip("wait_little", true),
-                    Clip("attack", false, null, "OnShowSaw", null, "OnHideSaw"));
+                    ShooterPrefabs.Clip("idle", true), ShooterPrefabs.Clip("walk", true), ShooterPrefabs.Clip("walk_slow", true),
+                    ShooterPrefabs.Clip("fall", true), ShooterPrefabs.Clip("jump", true), ShooterPrefabs.Clip("wait_little", true),
+                    ShooterPrefabs.Clip("attack", false, null, "OnShowSaw", null, "OnHideSaw"));
                 thug.areaCenter = new Vector2(0f, 0.8f);
                 thug.width = 2f;
                 thug.jumpVerticalSpeed = 7f;
-                var eye = Part(thug.gameObject, "jump_eye", Vector2.zero).AddComponent<JumpEye>();
+                var eye = Scenes.Child(thug.transform, "jump_eye", Vector2.zero).AddComponent<JumpEye>();
                 eye.jumpLayers = new[] { LayersManager.LAYER_NAME_GROUND };
                 foreach (float side in new[] { -1f, 1f })
                 {
-                    var zone = Part(eye.gameObject, side < 0f ? "left" : "right", new Vector2(1.2f * side, 0f)).AddComponent<JumpEyeZone>();
+                    var zone = Scenes.Child(eye.transform, side < 0f ? "left" : "right", new Vector2(1.2f * side, 0f)).AddComponent<JumpEyeZone>();
                     zone.area = new JumpEyeZone.JumpArea { center = new Vector2(0f, 1.2f), size = new Vector2(0.8f, 0.6f) };
                 }
                 return thug;
@@ -56,12 +58,12 @@ namespace Calretro.Tests
                 go.AddComponent<Rigidbody2D>();
                 go.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1.6f);
                 go.AddComponent<AnimSprite>().clips = clips;
-                Part(go, "sprite", Vector2.zero);
-                Part(go, "footLeft", new Vector2(-0.3f, -0.3f));
-                Part(go, "footRight", new Vector2(0.3f, -0.3f));
+                Scenes.Child(go.transform, "sprite", Vector2.zero);
+                Scenes.Child(go.transform, "footLeft", new Vector2(-0.3f, -0.3f));
+                Scenes.Child(go.transform, "footRight", new Vector2(0.3f, -0.3f));
                 foreach (float side in new[] { -1f, 1f })
                 {
-                    var saw = Part(go, side < 0f ? "sawLeft" : "sawRight", new Vector2(1f * side, 0.6f));
+                    var saw = Scenes.Child(go.transform, side < 0f ? "sawLeft" : "sawRight", new Vector2(1f * side, 0.6f));
                     saw.layer = LayersManager.LAYER_INDEX_ENEMY;
                     var box = saw.AddComponent<BoxCollider2D>();
                     box.isTrigger = true;
@@ -74,21 +76,6 @@ namespace Calretro.Tests
                 return enemy;
             }
 
-            private static GameObject Part(GameObject parent, string name, Vector2 localPosition)
-            {
-                var part = new GameObject(name);
-                part.transform.SetParent(parent.transform, false);
-                part.transform.localPosition = localPosition;
-                return part;
-            }
-
-            /// <summary>A clip of blank frames (the art is missing), each frame with its message.</summary>
-            private static AnimSprite.Clip Clip(string name, bool loop, params string[] messages)
-            {
-                if (messages.Length == 0)
-                    messages = new string[1];
-                return new AnimSprite.Clip { name = name, loop = loop, frames = messages.Select(m => new AnimSprite.Frame { message = m }).ToArray() };
-            }
         }
 
         /// <summary>A level with ground, a pool, the guy and what else the builder adds.</summary>

@@ -43,13 +43,6 @@ namespace Calretro.Tests
             return new Material { shader = new Shader { name = FLASH_SHADER } };
         }
 
-        private static void Child(GameObject parent, string name, Vector2 localPosition)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            child.transform.localPosition = localPosition;
-        }
-
         /// <summary>The walker that runs at the player: a body on feet, its clips, and the debug label of its state.</summary>
         public static EnemyWalkIdiot Idiot(Vector2 position, GameObject dieNormal, GameObject dieExplo, GameObject dieFire, GameObject hit)
         {
@@ -58,10 +51,10 @@ namespace Calretro.Tests
             go.AddComponent<SpriteRenderer>();
             go.AddComponent<AnimSprite>().clips = new[] { "idle", "walk", "fall" }
                 .Select(n => new AnimSprite.Clip { name = n, frames = new[] { new AnimSprite.Frame(), new AnimSprite.Frame() } }).ToArray();
-            Child(go, "footLeft", new Vector2(-0.3f, -0.4f));
-            Child(go, "footRight", new Vector2(0.3f, -0.4f));
-            Child(go, "txt", Vector2.up);
-            Child(go.transform.Find("txt").gameObject, "state", Vector2.zero);
+            Scenes.Child(go.transform, "footLeft", new Vector2(-0.3f, -0.4f));
+            Scenes.Child(go.transform, "footRight", new Vector2(0.3f, -0.4f));
+            Scenes.Child(go.transform, "txt", Vector2.up);
+            Scenes.Child(go.transform.Find("txt"), "state", Vector2.zero);
             var idiot = go.AddComponent<EnemyWalkIdiot>();
             idiot.energy = 3;
             idiot.footDistance = 0.1f;

@@ -14,10 +14,7 @@ namespace Calretro.Tests
 
         private void StartLevel()
         {
-            Engine.Build(Scenes.Boot);
-            FxLoaderView.LoadScene("level_1");
-            Engine.Step(2);
-            guy = Find<Guy>();
+            guy = StartLevel1();
         }
 
         /// <summary>Walks the player of the start's level over its coins to the exit.</summary>

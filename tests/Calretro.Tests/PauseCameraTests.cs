@@ -39,13 +39,6 @@ namespace Calretro.Tests
             cam = main != null ? main.transform : null;
         }
 
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         /// <summary>Steps frames, playing the state that the pause panel's animation controller reaches from its parameters.</summary>
         private static void Run(float seconds)
         {
@@ -85,16 +78,16 @@ namespace Calretro.Tests
             new GameObject("UnitPauseManager").AddComponent<UnitPauseManager>();
             var panel = new GameObject("UI_Pause");
             panel.AddComponent<Animator>();
-            var stripe = Child(panel, "stripe");
-            Child(stripe, "L").AddComponent<Image>();
-            Child(stripe, "R").AddComponent<Image>();
-            Child(stripe, "continue");
-            Child(stripe, "exit");
-            Child(stripe, "reset");
-            var choose = Child(stripe, "Choose");
-            Child(choose, "yes");
-            Child(choose, "no");
-            Child(choose, "frame");
+            var stripe = Scenes.Child(panel.transform, "stripe");
+            Scenes.Child(stripe.transform, "L").AddComponent<Image>();
+            Scenes.Child(stripe.transform, "R").AddComponent<Image>();
+            Scenes.Child(stripe.transform, "continue");
+            Scenes.Child(stripe.transform, "exit");
+            Scenes.Child(stripe.transform, "reset");
+            var choose = Scenes.Child(stripe.transform, "Choose");
+            Scenes.Child(choose.transform, "yes");
+            Scenes.Child(choose.transform, "no");
+            Scenes.Child(choose.transform, "frame");
             choose.AddComponent<UIPauseChoose>();
             stripe.AddComponent<UIPauseStripe>();
             panel.AddComponent<UIPauseLevel>();
@@ -231,16 +224,16 @@ namespace Calretro.Tests
         private static LimitUnit Camera()
         {
             var zone = new GameObject("ZoneLimit");
-            var unit = Child(zone, "limit_1");
+            var unit = Scenes.Child(zone.transform, "limit_1");
             Vector2[] points = { new Vector2(0f, 9f), new Vector2(20f, 9f), new Vector2(20f, 6f), new Vector2(0f, 6f) };
             for (int i = 0; i < points.Length; i++)
-                Child(unit, (i + 1).ToString()).transform.position = points[i];
+                Scenes.Child(unit.transform, (i + 1).ToString()).transform.position = points[i];
             var limit = unit.AddComponent<LimitUnit>();
 
             var main = new GameObject("Main Camera");
             main.tag = "MainCamera";
             main.transform.position = new Vector3(0f, 0f, -10f);
-            var inner = Child(main, "Cam In");
+            var inner = Scenes.Child(main.transform, "Cam In");
             inner.tag = "Cam In";
             inner.AddComponent<Shaking>();
             var look = main.AddComponent<CameraLookPlayer>();

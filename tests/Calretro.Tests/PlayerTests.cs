@@ -17,10 +17,7 @@ namespace Calretro.Tests
         /// <summary>Starts on the level of the start, with the persistent managers of the boot scene.</summary>
         private void StartLevel()
         {
-            Engine.Build(Scenes.Boot);
-            FxLoaderView.LoadScene("level_1");
-            Engine.Step(2);
-            guy = Find<Guy>();
+            guy = StartLevel1();
             Host.Run(0.5f);
         }
 

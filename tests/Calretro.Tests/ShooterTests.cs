@@ -156,9 +156,11 @@ namespace Calretro.Tests
             go.AddComponent<EnemySoundFX>().audios = new[] { new EnemySoundFX.AudioEnemy { type = EnemySoundFX.SoundType.attack, clip = new AudioClip { name = "attack" } } };
         }
 
-        /// <summary>A clip of one blank frame (the art is missing) for each message, sent when its frame shows.</summary>
+        /// <summary>A clip of one blank frame (the art is missing) for each message, sent when its frame shows; one frame at least.</summary>
         public static AnimSprite.Clip Clip(string name, bool loop, params string[] messages)
         {
+            if (messages.Length == 0)
+                messages = new string[1];
             return new AnimSprite.Clip { name = name, loop = loop, frames = messages.Select(m => new AnimSprite.Frame { message = m }).ToArray() };
         }
     }
