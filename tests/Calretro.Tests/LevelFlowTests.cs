@@ -1,3 +1,4 @@
+using Calretro.Game.Blueprint;
 using Calretro.Game.Fx;
 using Calretro.Game.Hit;
 using Calretro.Game.SaveDatas.Map;
@@ -30,11 +31,23 @@ namespace Calretro.Tests
         public void TheExitSavesTheLevelAndTheResultScreenShowsTheRun()
         {
             StartLevel();
+            Engine.Build(() =>
+            {
+                foreach (float x in new[] { 8f, 10f })
+                {
+                    var part = new GameObject("blueprint_" + x).AddComponent<BlueprintCollect>();
+                    part.transform.position = new Vector3(x, 0.8f, 0f);
+                    part.nameId = "p" + x;
+                    part.type = Calretro.Game.SaveDatas.Map.Xml.Blueprint.Type.zigZag;
+                    part.area = new Rect(-0.5f, -0.5f, 1f, 1f);
+                }
+            });
             WalkToTheExit();
 
             Assert.Equal("3", Host.Text("Completed/cash/count"));
-            Assert.Equal("0 / 5", Host.Text("Completed/blueprints/count"));
+            Assert.Equal("2 / 5", Host.Text("Completed/blueprints/count"));
             Assert.Equal(3, MapManager.instance.GetLevel("level_1").coins);
+            Assert.Equal(2, MapManager.instance.GetLevel("level_1").blueprint.collected);
 
             Host.Click("Menu");
             Host.Run(0.5f);

@@ -320,6 +320,24 @@ namespace Calretro.Tests
             Engine.Run(walker.shootViewTime);
             Assert.False(flash.activeSelf);
         }
+
+        [Fact]
+        public void AWalkingShooterShotInTheBackTurnsToTheShooter()
+        {
+            NormalBullet bullet = ShooterPrefabs.Bullet("bullet", "Ground", "Enemy");
+            EnemyWalkShoot walker = null;
+            Level(new Vector2(12f, 0.8f), () => walker = ShooterPrefabs.WalkShooter(new Vector2(0f, 0.8f), bullet.gameObject), bullet.gameObject);
+            Engine.Run(0.5f);
+            Assert.Equal(Vector3.left, walker.Direction);
+
+            Fire(bullet.gameObject, new Vector2(11f, 1f), Vector3.left, guy.gameObject);
+            Engine.Run(1.2f);
+            Assert.Empty(Out("bullet"));
+            Engine.Run(1f);
+
+            Assert.Equal(Vector3.right, walker.Direction);
+            Assert.True(walker.IsEnergy);
+        }
         #endregion
 
         #region job 29: bullets

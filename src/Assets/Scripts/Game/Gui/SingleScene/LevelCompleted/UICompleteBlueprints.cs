@@ -19,12 +19,13 @@ namespace Calretro.Game.Gui.SingleScene.LevelCompleted
 		public override void ShowResult()
 		{
 			var result = SingleDontDestroy<MapManager>.instance.GetLevel(FxLoaderView.currentLevelName);
+			int runParts = SingleDontDestroy<MapManager>.instance.currentCollectedBlueprints.Count;
 			if(result!=null &&result.blueprint!=null)
 			{
-				txt.text = string.Format("{0} / {1}", result.blueprint.collected, blueprintAllParts);
+				txt.text = string.Format("{0} / {1}", result.blueprint.collected + runParts, blueprintAllParts);
 			}
 			else
-				txt.text = string.Format("0 / {0}", blueprintAllParts);
+				txt.text = string.Format("{0} / {1}", runParts, blueprintAllParts);
 		}
 			
 		public override void HideResult()

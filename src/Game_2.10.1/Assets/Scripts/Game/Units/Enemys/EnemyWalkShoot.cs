@@ -69,6 +69,17 @@ namespace Calretro.Game.Units.Enemys
 				state.Update();
 		}
 
+		public override void OnHit (HitMessage hitMsg)
+		{
+			base.OnHit (hitMsg);
+
+			if (hitMsg != null && hitMsg.ParentSender != null)
+			{
+				state.SetMarkerBool ("on hit");
+				state.SetStorage ("on hit", hitMsg);
+			}
+		}
+
 		protected void CleanStorageAndMarker ()
 		{
 			state.CleanUnitInStorage ("on hit");
