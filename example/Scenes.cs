@@ -25,7 +25,6 @@ using Calretro.Game.Units.Player.Guns;
 using Calretro.Game.Units.Teleports;
 using Calretro.Game.Gui.MobileGUI.Level.Completed;
 using Calretro.Game.Gui.SingleScene.LevelCompleted;
-using Calretro.Game.ContainerMulti;
 using Calretro.Game.Gui.Multiplayer;
 using Calretro.Game.Gui.Multiplayer.ModeOptions;
 using Calretro.Game.Gui.Multiplayer.ModeOptions.XML;
@@ -347,7 +346,7 @@ public static class Scenes
             ModeUnit(match, "go", "go", "go");
             match.gameObject.AddComponent<UIModeMatch>().type = type;
         }
-        var modes = options.AddComponent<UIModeOptions>();
+        options.AddComponent<UIModeOptions>();
 
         var wins = new GameObject("PointsOnLevel");
         Child(wins.transform, "border top").transform.localPosition = new Vector3(0f, 100f, 0f);
@@ -358,14 +357,13 @@ public static class Scenes
             Child(wins.transform, "column " + p).AddComponent<ColumnView>().playerId = p;
             Child(texts, p.ToString()).AddComponent<Text>();
         }
-        var points = wins.AddComponent<PointsOnLevel>();
+        wins.AddComponent<PointsOnLevel>();
         // the stage's button: the stage to load, its wins and the options of its match
-        AddButton(new GameObject("Stages").transform, "versus_1", () =>
-        {
-            ContainerMulitPlayer.instance.SetMultiLevel("versus_1");
-            points.OnShowStatisticOnLevel("versus_1");
-            modes.OnShowMatch(MatchTypes.death);
-        });
+        Button button = AddButton(new GameObject("Stages").transform, "versus_1", null);
+        var stage = button.gameObject.AddComponent<UIModeStage>();
+        stage.levelName = "versus_1";
+        stage.type = MatchTypes.death;
+        button.onClick.AddListener(stage.OnButtonStage);
     }
 
     private static void ModeUnit(Transform match, string name, string mode, params string[] values)

@@ -37,13 +37,13 @@ namespace Calretro.Tests
             Host.Press(KeyCode.G);
         }
 
-        /// <summary>After the lobby, loads the stage as the stage menu's go does and waits until the chosen players have come in.</summary>
+        /// <summary>After the lobby, clicks the stage, presses its go and waits until the chosen players have come in.</summary>
         private static Guy[] StartMatch()
         {
             ChoosePlayers();
             Host.Run(4f);
-            ContainerMulitPlayer.instance.SetMultiLevel("versus_1");
-            FxLoaderView.LoadScene("versus_1");
+            Host.Click("versus_1");
+            Host.Press(KeyCode.Z);
             Host.Run(2.5f);
             return Object.FindObjectsOfType<Guy>().OrderBy(g => g.id).ToArray();
         }
@@ -147,8 +147,12 @@ namespace Calretro.Tests
         {
             Engine.Build(Scenes.Boot);
             FxLoaderView.LoadScene("menu_multiplayer_stage");
+            new GameObject("container").AddComponent<ContainerMulitPlayer>();
             Engine.Step(2);
-            UIModeOptions.instance.OnShowMatch(MatchTypes.race);
+            var stage = new GameObject("race_1").AddComponent<UIModeStage>();
+            stage.levelName = "versus_1";
+            stage.type = MatchTypes.race;
+            stage.OnButtonStage();
             Host.Run(0.5f);
             Host.Press(KeyCode.UpArrow);
             Host.Press(KeyCode.Z);
