@@ -187,6 +187,26 @@ namespace Calretro.Tests
         }
 
         [Fact]
+        public void AZoneTurnedOffAndOnAgainStillSwitches()
+        {
+            GameObject door = null;
+            FxTriggerAction zone = null;
+            StartLevel(() =>
+            {
+                door = Thing("Door", false);
+                zone = Zone(3f, LayersManager.LAYER_NAME_PLAYER, Action(FxTriggerBase.ComponentType.GameObject, FxTriggerBase.ActionType.turnOn, door));
+            });
+            Host.Run(0.3f);
+            zone.gameObject.SetActive(false);
+            Host.Run(0.3f);
+            zone.gameObject.SetActive(true);
+
+            Walk(0.5f);
+            Host.Run(0.2f);
+            Assert.True(door.activeSelf);
+        }
+
+        [Fact]
         public void ATargetZoneSwitchesWhenThePlayerHasCollectedItsCoin()
         {
             GameObject door = null;
@@ -367,7 +387,7 @@ namespace Calretro.Tests
         }
 
         [Fact]
-        public void OnlyTheAndroidGroupOfABuildSwitchIsTurnedOn()
+        public void OnlyTheGroupOfThisBuildIsTurnedOn()
         {
             GameObject pc = null, android = null, ios = null;
             StartLevel(() =>
@@ -383,8 +403,8 @@ namespace Calretro.Tests
                 };
             });
 
-            Assert.True(android.activeSelf);
-            Assert.False(pc.activeSelf || ios.activeSelf);
+            Assert.True(pc.activeSelf);
+            Assert.False(android.activeSelf || ios.activeSelf);
         }
 
         /// <summary>The mesh of Unity's plane primitive: 11 by 11 vertices over ten units, flat.</summary>

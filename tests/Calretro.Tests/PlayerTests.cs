@@ -144,6 +144,16 @@ namespace Calretro.Tests
             Assert.Equal(1, Shown("UI_Boots/_jumps"));
             Assert.Equal(0, Shown("UI_Grenade/_granade"));
             Assert.False(GameObject.Find("GUI/UI_Fuel").GetComponent<Animator>().GetBool("isFuel"));
+
+            Object.DestroyImmediate(hud.gameObject);
+            Engine.Build(() =>
+            {
+                var eleventh = new GameObject("f11");
+                eleventh.transform.SetParent(Scenes.Hud().transform.Find("UI_Fuel/_fuel"));
+                eleventh.SetActive(false);
+            });
+            SingleTemp<GUIManager>.instance.SetFuelCount(guy, 2);
+            Assert.Equal(2, Shown("UI_Fuel/_fuel"));
         }
 
         [Fact]

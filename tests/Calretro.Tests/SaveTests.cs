@@ -156,12 +156,14 @@ namespace Calretro.Tests
             Play("level_2", 1, null);
             Restart();
 
-            LevelDetailInfo first = null, second = null, third = null;
+            LevelDetailInfo first = null, second = null, third = null, noGun = null;
             Engine.Build(() =>
             {
                 first = Tile("level_1");
                 second = Tile("level_2");
                 third = Tile("level_3");
+                noGun = Tile("level_1");
+                Object.DestroyImmediate(noGun.transform.Find("coll_gun").gameObject);
             });
             Engine.Step();
 
@@ -171,6 +173,8 @@ namespace Calretro.Tests
             Assert.True(Shown(second, "completed") && Shown(second, "coll_gun/gun_off"));
             Assert.False(Shown(second, "coll_gun/gun_on") || Shown(second, "coll_prints"));
             Assert.False(Shown(third, "completed") || Shown(third, "coll_gun") || third.nextLevel.interactable);
+            Assert.True(Shown(noGun, "completed") && noGun.nextLevel.interactable);
+            Assert.Equal("2 / 5", noGun.transform.Find("coll_prints/print_count").GetComponent<Text>().text);
         }
 
         /// <summary>The blueprint gallery: a page of five parts and an "all" mark for each level, hidden until the save shows them.</summary>

@@ -209,6 +209,23 @@ namespace Calretro.Tests
         }
 
         [Fact]
+        public void ResolutionRowStepsFromAnUnlistedScreenSize()
+        {
+            Screen.SetResolution(1024, 768, false);
+            UIUnitSetRes setter;
+            Button apply;
+            UIUnitLabelRes label = BuildResolutionRow(out setter, out apply);
+            Text text = label.transform.FindChild("Text").GetComponent<Text>();
+            Assert.Equal("1024x768", text.text);
+
+            setter.CanChangeResolution();
+            Tap(KeyCode.LeftArrow, 0.1f);
+            Assert.NotEqual("1024x768", text.text);
+            Click(apply);
+            Assert.Equal(text.text, Screen.width + "x" + Screen.height);
+        }
+
+        [Fact]
         public void ResolutionRowStopsAtTheLastResolution()
         {
             UIUnitSetRes setter;

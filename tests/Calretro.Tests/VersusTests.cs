@@ -108,6 +108,17 @@ namespace Calretro.Tests
             Host.Run(4f);
             Assert.False(Find<Countdown>().isActive);
             Assert.Equal("menu_multiplayer", Application.loadedLevelName);
+
+            Host.Press(KeyCode.G);
+            Host.Press(KeyCode.F);
+            Engine.Press(KeyCode.G);
+            Host.Run(0.1f);
+            Engine.Release(KeyCode.G);
+            Host.Run(2.7f);
+            Assert.True(Find<Countdown>().isActive);
+            Assert.Null(Find<ContainerMulitPlayer>());
+            Host.Run(0.5f);
+            Assert.Single(Object.FindObjectsOfType<ContainerMulitPlayer>());
         }
 
         #endregion

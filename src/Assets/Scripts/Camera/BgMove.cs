@@ -16,7 +16,7 @@ namespace Calretro.Game.Camera
 			get { return new Datas(transform.position, name); }
 			set 
 			{ 
-				gLastPosition = value.position;
+				gLastPosition = GameObject.FindWithTag("MainCamera").transform.position;
 				transform.position = value.position; 
 			}
 		}

@@ -140,7 +140,7 @@ namespace Calretro.Game.Camera
 			{
 				if(rp.guy == guy)
 				{
-					isRemovePlayers = false;
+					isRemovePlayers = allRemovePlayers.Count > 1;
 					p = rp;
 					break;
 				}

@@ -15,7 +15,7 @@ namespace Calretro.Game.Gui.Multiplayer
         {
             foreach (var g in Utils.ToList(t)
                 .Where(c => Regex.IsMatch(c.name, "^[0-9]{1,2}$"))
-                .OrderBy(c => c.name).ToList())
+                .OrderBy(c => int.Parse(c.name)).ToList())
             {
                 this.playersChoose.AddLast(new ChoosePlayerUnit(g));
             }

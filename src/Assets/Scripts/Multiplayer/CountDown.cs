@@ -49,6 +49,7 @@ namespace Calretro.Game.Gui.Multiplayer
         {
             this.isActive = false;
             this.endEvent = null;
+            this.StopAllCoroutines();
             foreach (var g in this.counts)
                 g.SetActive(false);
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [AddComponentMenu("Scripts/FX/FXWave")]
-[RequireComponent (typeof(Plane))]
+[RequireComponent (typeof(MeshFilter))]
 public class FXWave : MonoBehaviour {
 	
 	public float scale = 2.0f;

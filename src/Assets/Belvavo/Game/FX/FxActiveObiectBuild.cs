@@ -17,9 +17,17 @@ namespace Calretro.Game.Fx {
 		
 		public UnitsGroup[] groups;
 		
+#if UNITY_ANDROID
+		private const BuildVersion CURRENT_BUILD = BuildVersion.android;
+#elif UNITY_IOS
+		private const BuildVersion CURRENT_BUILD = BuildVersion.ios;
+#else
+		private const BuildVersion CURRENT_BUILD = BuildVersion.pc;
+#endif
+		
 		public void Start () {
 			foreach (UnitsGroup item in groups) {
-				if ( item.buildVersion == BuildVersion.android )
+				if ( item.buildVersion == CURRENT_BUILD )
 				foreach (GameObject u in item.units)
 				{
 					if ( u != null ) {

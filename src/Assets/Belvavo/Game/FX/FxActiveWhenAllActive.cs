@@ -37,7 +37,7 @@ namespace Calretro.Game.Fx {
 				
 				if ( isAllActive ) {
 					if ( Mathf.Abs( toActive.timeToActive ) > .05f ) {
-						StartCoroutine( TimeToActive() );
+						yield return StartCoroutine( TimeToActive() );
 					}
 					else {
 						toActive.unit.SetActive( true );

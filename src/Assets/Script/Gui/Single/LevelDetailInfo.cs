@@ -48,19 +48,22 @@ namespace Calretro.Game.Gui.Single
             {
                 
                 this.completed.SetActive(true);
-                this.collectedGun.SetActive(true);
-                if (l.weapon != null)
+                if (this.collectedGun != null)
                 {
-                    this.collectedGunOn.SetActive(true);
-                    this.collectedGunOff.SetActive(false);
-                }
-                else
-                {
-                    this.collectedGunOn.SetActive(false);
-                    this.collectedGunOff.SetActive(true);
+                    this.collectedGun.SetActive(true);
+                    if (l.weapon != null)
+                    {
+                        this.collectedGunOn.SetActive(true);
+                        this.collectedGunOff.SetActive(false);
+                    }
+                    else
+                    {
+                        this.collectedGunOn.SetActive(false);
+                        this.collectedGunOff.SetActive(true);
+                    }
                 }
 
-                if (l.blueprint != null)
+                if (l.blueprint != null && this.blueprintCount != null)
                 {
                     this.blueprintCount.transform.parent.gameObject.SetActive(true);
                     this.blueprintCount.text = string.Format("{0} / {1}", l.blueprint.collected, this.allBluepirntsCount);                       

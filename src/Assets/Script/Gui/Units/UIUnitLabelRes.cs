@@ -50,6 +50,10 @@ namespace Calretro.Game.Gui.Units
                 }
                 currentRes = currentRes.Next;
             }
+            if (this.currentResolution == null)
+            {
+                this.currentResolution = this.allResolutions.AddLast(Screen.currentResolution);
+            }
 
             this.Txt = Screen.currentResolution;
         }

@@ -29,9 +29,10 @@ namespace Calretro.Game.Fx
            
         }
 
-        public void OnEnable()
+        public override void OnEnable()
         {
             layerCollision = LayersManager.GetLayerMask(layers);
+            base.OnEnable();
         }
 
         protected override IEnumerator SearchUnit()

@@ -30,6 +30,7 @@ namespace Calretro.Game.Fx
         public ActionObject[] actives;
 
         private GameObject spriteOn, spriteOff;
+        private bool started;
 
         protected bool isInside;
         private bool _switch;
@@ -90,7 +91,14 @@ namespace Calretro.Game.Fx
             spriteOff = spof != null ? spof.gameObject : null;
             SpritesView = false;
 
+            started = true;
             StartCoroutine(SearchUnit());
+        }
+
+        public virtual void OnEnable()
+        {
+            if (started)
+                StartCoroutine(SearchUnit());
         }
 
         protected IEnumerator SwichDelayComponent(MonoBehaviour component, float time, bool action)

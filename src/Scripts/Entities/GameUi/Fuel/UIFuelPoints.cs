@@ -38,7 +38,7 @@ namespace Calretro.Game.Gui
 
             GameObject[] res = new GameObject[10];
 
-            for (int i = 1, c = ui.childCount; i <= c; i++)
+            for (int i = 1, c = res.Length; i <= c; i++)
                 res[i - 1] = ui.FindChild("f" + i).gameObject;
 
             return new UIFuelPoints() { points = res };
