@@ -131,8 +131,8 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    // The argument of the 3D collision messages, which never come in this 2D stand-in.
-    public class Collision
+    // The argument of the 2D collision messages, which this stand-in does not send (it sends trigger messages only).
+    public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
     }

@@ -261,10 +261,11 @@ namespace Calretro.Tests
             Assert.Equal("Success: no", Tick(Tree("<inverter><condition property='no'/></inverter>")));
             Assert.Equal("Running: twice", Tick(Tree("<inverter><routine method='Twice'/></inverter>")));
 
-            Assert.Equal("Success: no", Tick(Tree("<untilTrue><condition property='no'/></untilTrue>")));
-            Assert.Equal("Running: yes", Tick(Tree("<untilTrue><condition property='yes'/></untilTrue>")));
-            Assert.Equal("Success: yes", Tick(Tree("<untilFalse><condition property='yes'/></untilFalse>")));
-            Assert.Equal("Running: no", Tick(Tree("<untilFalse><condition property='no'/></untilFalse>")));
+            // until true finishes when its child succeeds, until false when its child fails; else they run on
+            Assert.Equal("Success: yes", Tick(Tree("<untilTrue><condition property='yes'/></untilTrue>")));
+            Assert.Equal("Running: no", Tick(Tree("<untilTrue><condition property='no'/></untilTrue>")));
+            Assert.Equal("Success: no", Tick(Tree("<untilFalse><condition property='no'/></untilFalse>")));
+            Assert.Equal("Running: yes", Tick(Tree("<untilFalse><condition property='yes'/></untilFalse>")));
 
             // a routine runs until it yields a result, then starts again
             Assert.Equal("Running Running Success Running: twice twice", Tick(Tree("<routine method='Twice'/>"), 4));

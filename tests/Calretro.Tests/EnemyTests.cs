@@ -182,9 +182,12 @@ namespace Calretro.Tests
 
             Hit(enemy, new Vector2(10f, 0f), 1, HitType.Standard);
             Engine.Step();
+            Hit(enemy, new Vector2(10f, 0f), 1, HitType.Standard); // while it flashes, a hit counts for nothing
+            Engine.Step();
             Assert.True(enemy.gameObject.activeSelf);
             Assert.Empty(Shown(die));
 
+            Engine.Run(enemy.hitTime);
             Hit(enemy, new Vector2(10f, 0f), 1, HitType.Standard);
             Assert.False(enemy.gameObject.activeSelf);
             Assert.False(enemy.IsActive);

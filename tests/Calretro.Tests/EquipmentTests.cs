@@ -127,6 +127,7 @@ namespace Calretro.Tests
             Engine.Step();
             Assert.False(sprite.enabled);
             Assert.True(sprite.transform.Find("flash").gameObject.activeSelf);
+            Assert.True(sprite.transform.Find("flash").GetComponent<SpriteRenderer>().enabled);
             Engine.Run(0.5f - Engine.frameTime);
             Engine.Release(KeyCode.X);
             Assert.True(sprite.enabled);

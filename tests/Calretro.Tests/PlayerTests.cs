@@ -83,6 +83,38 @@ namespace Calretro.Tests
         }
 
         [Fact]
+        public void KilledOutrightWhileItBlinksItStaysHidden()
+        {
+            StartLevel();
+            guy.OnResulection(new Vector2(6f, 0.8f), new Guy.Data(), 0);
+            Host.Run(0.2f);
+            guy.OnInstancKill(new HitMessage());
+            for (float t = 0f; t < guy.dieTime - 0.1f; t += Engine.frameTime)
+            {
+                Engine.Step();
+                Assert.False(guy.GetComponent<SpriteRenderer>().enabled);
+            }
+        }
+
+        [Fact]
+        public void WalksOnAGroundOfSeveralSegments()
+        {
+            StartLevel();
+            Engine.Build(() =>
+            {
+                var ground = new GameObject("Slope");
+                ground.layer = Calretro.Game.LayersManager.LAYER_INDEX_GROUND;
+                ground.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(26f, 4f), new Vector2(30f, 2f), new Vector2(40f, 2f) };
+            });
+            guy.transform.position = new Vector3(32f, 2.8f, 0f);
+            Engine.Press(KeyCode.RightArrow);
+            Host.Run(0.5f);
+
+            Assert.True(guy.transform.position.x > 33f);
+            Assert.Equal(2.8f, guy.transform.position.y, 1);
+        }
+
+        [Fact]
         public void WithoutARespawnTheLevelStartsAgain()
         {
             StartLevel();

@@ -473,6 +473,7 @@ namespace Calretro.Tests
                 lower = ShooterPrefabs.Crate<Box>(new Vector2(5f, 0.5f), 3);
                 lower.destroyPrefab = pieces;
                 lower.destroyPrefabTime = 2f;
+                lower.hitTime = 0.5f;
                 upper = ShooterPrefabs.Crate<Box>(new Vector2(5f, 1.5f), 3);
                 upper.usedGravity = true;
             }, prefab.gameObject, pieces);

@@ -370,11 +370,11 @@ namespace Calretro.Game.Units.Player {
 
         private IEnumerator Blink() {
             isBlinking = true;
-            for(float end = Time.time + blinkTime; Time.time < end; ) {
+            for(float end = Time.time + blinkTime; Time.time < end && !isDie; ) {
                 sprite.enabled = !sprite.enabled;
                 yield return new WaitForSeconds(0.1f);
             }
-            sprite.enabled = true;
+            sprite.enabled = !isDie;
             isBlinking = false;
         }
 

@@ -171,7 +171,7 @@ namespace Calretro.Game
             float x = dir.x;
             float y = dir.y;
 
-            float tan = Mathf.CeilToInt ( Mathf.Clamp(x / 30.0f, 1, 3) );
+            float tan = Mathf.CeilToInt ( Mathf.Clamp(Mathf.Abs(x) / 30.0f, 1, 3) );
             tan = Mathf.Abs( tan );
             float velY = (y / tan) + 0.5f * tan * Physics.gravity.magnitude * gravityScale;
             float cos = x / tan;
@@ -191,7 +191,7 @@ namespace Calretro.Game
         {
             FirstSeed();
 
-            float dif = Mathf.Abs(to - from) * 2.0f;
+            float dif = (to - from) * 2.0f;
             float num = dif * Random.value;
             return from + (num) * 0.5f;
         }

@@ -231,7 +231,7 @@ namespace Calretro.Game.Units.Enemys
         #endregion
         #region collisions
 
-        public void OnCollisionStay(Collision units)
+        public void OnCollisionStay2D(Collision2D units)
         {
             GameObject enemy = units.gameObject;
             Unit.UnitBase unit = enemy.GetComponent<Unit.UnitBase>();

@@ -92,6 +92,7 @@ namespace Calretro.Game.Units.Enemys
             {
                 return;
             }
+            hitMe = true;
             //-----
 
             if (!indestructible)
@@ -185,6 +186,7 @@ namespace Calretro.Game.Units.Enemys
         protected void HitDestroy()
         {
             currentEnergy = 0;
+            hitMe = false;
             OnHit(null);
         }
 

@@ -37,7 +37,7 @@ namespace Calretro.Game.State
 
         public override bool Equals(object obj) { if (obj == null) return false; States s = obj as States; if (!s) return false; return currentState == s.currentState; }
         public bool Equals(States s) { if (!s) return false; return currentState == s.currentState; }
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return currentState != null ? currentState.GetHashCode() : 0; }
 
         public static implicit operator bool(States s) { return (object)s != null; }
         public static bool operator ==(States s, StateMethod m) { if (m == null || (object)s == null) { return false; } return s.currentState == m; }

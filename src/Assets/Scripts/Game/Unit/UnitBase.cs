@@ -224,7 +224,7 @@ namespace Calretro.Game.Unit
             {
                 Vector2[] points = groundEdge.points;
                 Vector2 trme = groundEdge.transform.position;
-                for (int i1 = 0, i2 = points.Length; i1 < i2; i1 += 2)
+                for (int i1 = 0, i2 = points.Length - 1; i1 < i2; i1++)
                 {
                     if (Utils.IsPointOnLine(currentHitPoint, trme + points[i1], trme + points[i1 + 1], 0.05f))
                     {

@@ -22,7 +22,7 @@ namespace Calretro.Game.Behavior.Components.Decorators
 		public override ReturnCode Behave ()
 		{
 			var ret = this.behavior.Behave();
-			if(ret == ReturnCode.Success)
+			if(ret == ReturnCode.Failure)
 			{
 				return ReturnCode.Success;
 			}

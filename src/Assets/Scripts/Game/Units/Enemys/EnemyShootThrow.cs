@@ -50,11 +50,16 @@ namespace Calretro.Game.Units.Enemys
 			{
 				if(guyObj != null)
 				{
-					Vector2 origin = transform.position;
+					Vector2 origin = position;
 					Vector2 target = guyObj.transform.position;
 					bullitRigi.velocity = Utils.BallisticVel(origin, target, Utils.BallisticAngle(origin, target), bullitRigi.gravityScale);
 				}
-				else return;
+				else
+				{
+					PoolManager.Instance.Push(instance);
+					isShoot = false;
+					return;
+				}
 			}
 
 			else

@@ -176,7 +176,7 @@ namespace Calretro.Game.Units.Enemys
 				if(eyesExcludeGround)
 				{
 					RaycastHit2D hit = Physics2D.Linecast(resGuys[i].transform.position, positionArea, LayersManager.LAYER_MASK_GROUND);
-					guy = (hit.collider == null || hit.collider.isTrigger) ? resGuys[i].transform : null;
+					if (hit.collider == null || hit.collider.isTrigger) guy = resGuys[i].transform;
 				}
 				else guy = resGuys[i].transform;
 			}

@@ -105,7 +105,7 @@ namespace Calretro.Game.Units.Player.Shoes {
 				var currentBox = currentUnitHit as Box;
 				var currentEnemySta = currentUnitHit as EnemyStatic;
 				if ((currentBox && currentBox.notAffect.shoes)
-					|| (currentEnemySta && currentEnemySta.ignoreBoots)) { return false; }
+					|| (currentEnemySta && currentEnemySta.ignoreBoots)) { continue; }
 				if (currentUnitHit && !units.Exists((x) => { return x == currentUnitHit; })) {
 					var ggg = currentUnitHit as Guy;
 					if (ggg != null && !ggg.mgHelmet.IsActive && !ggg.isBlinking) { guy.OnBulletHItSomething(ggg); }

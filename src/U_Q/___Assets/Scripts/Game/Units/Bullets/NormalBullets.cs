@@ -203,7 +203,7 @@ namespace Calretro.Game.Units.Bullets
 				{
 					if(WhoShoot != null && rayHits[i].collider.gameObject == WhoShoot)
 					{
-						return null;
+						continue;
 					}
 					return TypeImpact(rayHits[i].collider, rayHits[i].transform, rayHits[i].point);
 				}

@@ -62,8 +62,10 @@ namespace Calretro.Game.Units.CollectGift
 				SaveDatas.Map.MapManager.instance.OnCollectCoins(value.from);
 			}else{
 				int randomValue = Utils.RandomRange(value.from, value.to);
-				additional = show.transform.FindChild(randomValue.ToString()).gameObject;
-				additional.SetActive(true);
+				if(show != null && show.transform.FindChild(randomValue.ToString()) != null){
+					additional = show.transform.FindChild(randomValue.ToString()).gameObject;
+					additional.SetActive(true);
+				}
 				SaveDatas.Map.MapManager.instance.OnCollectCoins(randomValue);
 			}
 			IsActive = false;

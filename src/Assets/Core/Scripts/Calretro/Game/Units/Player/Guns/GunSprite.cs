@@ -39,7 +39,7 @@ namespace Calretro.Game.Units.Player.Guns
 
 			if (transform.childCount > 0) {
 				renderers[1] = transform.GetChild (0).GetComponent<SpriteRenderer>();
-				renderers[1].enabled = false;
+				renderers[1].gameObject.SetActive (false);
 			}
 
 			renderers[0].enabled = true;
