@@ -62,8 +62,9 @@ namespace Calretro.Game.Units.CollectGift
 				SaveDatas.Map.MapManager.instance.OnCollectCoins(value.from);
 			}else{
 				int randomValue = Utils.RandomRange(value.from, value.to);
-				if(show != null && show.transform.FindChild(randomValue.ToString()) != null){
-					additional = show.transform.FindChild(randomValue.ToString()).gameObject;
+				Transform shownValue = show != null ? show.transform.FindChild(randomValue.ToString()) : null;
+				if(shownValue != null){
+					additional = shownValue.gameObject;
 					additional.SetActive(true);
 				}
 				SaveDatas.Map.MapManager.instance.OnCollectCoins(randomValue);
