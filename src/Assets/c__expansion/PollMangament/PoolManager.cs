@@ -64,9 +64,12 @@ public class PoolManager : MonoBehaviour {
                 tag = item.prefab.name;
             }
 
-			prefabsList.Add(tag, item);
+            if (!prefabsList.ContainsKey(tag))
+            {
+                prefabsList.Add(tag, item);
 
-            itemList.Add(tag, list);
+                itemList.Add(tag, list);
+            }
 
 			for (int c = 0; c < items[i].count; c++) {
 				tmpObj = (GameObject)GameObject.Instantiate(items[i].prefab );

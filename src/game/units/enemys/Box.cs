@@ -21,7 +21,7 @@ namespace Calretro.Game.Units.Enemys
         public static readonly float SHRINK_SIZE_X = 0.8f; // rozmiar x, ma wpływ na rozmiar Rayscast
         public static readonly float SHAKE_ONE_VIBRATION = 0.02f;
         public static readonly int SHAKE_COUNT_REPEAT = 5;
-        public static readonly float SHAKE_ROTATION_ANGLE;
+        public static readonly float SHAKE_ROTATION_ANGLE = 5f;
         public static readonly float SHAKE_POSITION_CHANGE = 0.1f;
 
         [Tooltip("prefab for destroing box")]

@@ -112,6 +112,7 @@ namespace Calretro.Game.Units.Player.Shoes {
 					currentUnitHit.OnHit(hitMsg);
 					units.Add(currentUnitHit);
 				}
+				if (isHit) { continue; }
 				if (effect.particle) { StartCoroutine(ShowEfect()); }
 				if ((currentHitCount -= 1) <= 0) { IsActive = false; }
 
