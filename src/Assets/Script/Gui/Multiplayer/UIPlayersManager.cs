@@ -174,7 +174,7 @@ namespace Calretro.Game.Gui.Multiplayer
                 }
                 else if (isBackOut)
                 {
-                    this.states.SetState(this.StWaitForColose);
+                    this.states.SetState(this.StWaitForClose);
                     break;
                 }
                 else if (Input.GetButtonUp("B") || Input.GetKeyUp(KeyCode.Escape))
@@ -223,7 +223,7 @@ namespace Calretro.Game.Gui.Multiplayer
             yield break;
         }
 
-        private IEnumerator<bool> StWaitForColose ()
+        private IEnumerator<bool> StWaitForClose ()
         {
             PropertyControl joy = SingleDontDestroy<InputControl>.instance.joypad;
             List<PropertyControl> keys = SingleDontDestroy<InputControl>.instance.keyboardAll;

@@ -87,7 +87,7 @@ namespace Calretro.Game.Gui.CoOp
             this.state = new States(this.StIdle);
             this.control = null;
             this.playerBackPressed = null;
-            this.CleaImg();
+            this.CleanImg();
         }
 
         private void CopyImg(CoOpPlayerSelected copyFrom)
@@ -96,7 +96,7 @@ namespace Calretro.Game.Gui.CoOp
                 this.imgs[i].SetActive(copyFrom.imgs[i].activeSelf);
         }
 
-        private void CleaImg()
+        private void CleanImg()
         {
             foreach (var w in this.imgs)
                 w.SetActive(false);
@@ -157,7 +157,7 @@ namespace Calretro.Game.Gui.CoOp
                 yield return true;
             }
 
-            this.CleaImg();
+            this.CleanImg();
             this.control = null;
             if (isBackPress && this.playerBackPressed != null)
                 this.playerBackPressed();

@@ -69,7 +69,7 @@ namespace Calretro.Game.Gui.CoOp
                 this.state.Update();
         }
 
-        private void MakeMultiContiner()
+        private void MakeMultiContainer()
         {
             GameObject container = new GameObject("container");
             string levelName = (string)this.state.GetStorageAndClean("level name");
@@ -182,7 +182,7 @@ namespace Calretro.Game.Gui.CoOp
         {
             foreach (var ps in this.players)
                 ps.OnLevelSelected();
-            MakeMultiContiner();
+            MakeMultiContainer();
             while (true)
             {
                 yield return true;
