@@ -32,7 +32,7 @@ namespace Calretro.Game.Gui.Multiplayer.PointsCount
 
         public void Update()
         {
-            var tempLerp = ((float)this.pointView / (float)this.maxPoints);
+            var tempLerp = ((float)this.pointView / this.maxPoints);
             var plus = new Vector3(0f, Mathf.Abs(this.borderTop.localPosition.y - this.borderDown.localPosition.y) * tempLerp, 0f);
 
             this.transform.localPosition = UnityEngine.Vector3.Lerp(this.transform.localPosition, myPosition + plus, UnityEngine.Time.deltaTime * 6f);

@@ -50,14 +50,14 @@ namespace Calretro.Game.Gui.Multiplayer.PointsCount
         public override void Awake()
         {
             base.Awake();
-            ColumnView py = null;
+            ColumnView column = null;
 
             foreach (UnityEngine.Transform tr in this.transform)
             {
-                py = tr.GetComponent<ColumnView>();
-                if (py != null)
+                column = tr.GetComponent<ColumnView>();
+                if (column != null)
                 {
-                    this.allColumns.AddLast(py);
+                    this.allColumns.AddLast(column);
                 }
             }
 

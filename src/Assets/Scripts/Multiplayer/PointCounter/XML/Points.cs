@@ -18,11 +18,11 @@ namespace Calretro.Game.Gui.Multiplayer.PointsCount.XML
         [XmlElement("level")]
         public List<Level> levels;
 
-        public static void Save(Points l)
+        public static void Save(Points points)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(Points));
             MemoryStream stream = new MemoryStream();
-            serializer.Serialize(stream, l);
+            serializer.Serialize(stream, points);
             stream.Flush();
             stream.Close();
 
