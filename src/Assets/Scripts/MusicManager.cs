@@ -20,11 +20,11 @@ namespace Calretro.Game.Music {
 
         public Unit[] units;
 
-        private MusicUnit currnetMusic;
+        private MusicUnit currentMusic;
 
         public void OnMusicPlay(string name)
         {
-            if (currnetMusic != null && currnetMusic.unitName == name)
+            if (currentMusic != null && currentMusic.unitName == name)
             {
                 return;
             }
@@ -35,7 +35,7 @@ namespace Calretro.Game.Music {
             {
                 if (units[k].name == name)
                 {
-                    currnetMusic = MusicUnit.Build(units[k]);
+                    currentMusic = MusicUnit.Build(units[k]);
                     break;
                 }
             }
@@ -43,10 +43,10 @@ namespace Calretro.Game.Music {
 
         public void OnCurrentMusicEnd()
         {
-            if (currnetMusic != null)
+            if (currentMusic != null)
             {
-                currnetMusic.OnMusicEnd();
-                currnetMusic = null;
+                currentMusic.OnMusicEnd();
+                currentMusic = null;
             }
         }
     }
