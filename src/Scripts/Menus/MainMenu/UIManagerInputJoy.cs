@@ -21,22 +21,22 @@ namespace Calretro.Game.Gui
 
         private void Check(string newButton)
         {
-            string big = this.Canvas.jump.SwapJoy(newButton, this.StringTxt);
-            if (big != null)
+            string swapped = this.Canvas.jump.SwapJoy(newButton, this.StringTxt);
+            if (swapped != null)
             {
-                this.StringTxt = big;
+                this.StringTxt = swapped;
                 return;
             }
-            big = this.Canvas.throwGun.SwapJoy(newButton, this.StringTxt);
-            if (big != null)
+            swapped = this.Canvas.throwGun.SwapJoy(newButton, this.StringTxt);
+            if (swapped != null)
             {
-                this.StringTxt = big;
+                this.StringTxt = swapped;
                 return;
             }
-            big = this.Canvas.shoot.SwapJoy(newButton, this.StringTxt);
-            if (big != null)
+            swapped = this.Canvas.shoot.SwapJoy(newButton, this.StringTxt);
+            if (swapped != null)
             {
-                this.StringTxt = big;
+                this.StringTxt = swapped;
                 return;
             }
             this.StringTxt = newButton;

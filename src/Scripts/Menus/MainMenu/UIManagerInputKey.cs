@@ -11,17 +11,17 @@ namespace Calretro.Game.Gui
     {
         private States state;
 
-        private KeyCode? isKeyPress
+        private KeyCode? pressedKey
         {
             get
             {
-                KeyCode? code = this._isKeyPress;
-                this._isKeyPress = null;
+                KeyCode? code = this._pressedKey;
+                this._pressedKey = null;
                 return code;
             }
-            set { this._isKeyPress = value; }
+            set { this._pressedKey = value; }
         }
-        private KeyCode? _isKeyPress;
+        private KeyCode? _pressedKey;
 
         public KeyIndex indexKey;
 
@@ -35,7 +35,7 @@ namespace Calretro.Game.Gui
             {
                 if (e.type == EventType.KeyUp)
                 {
-                    this.isKeyPress = e.keyCode;
+                    this.pressedKey = e.keyCode;
                 }
             }
         }
@@ -73,59 +73,59 @@ namespace Calretro.Game.Gui
 
         private bool TrySwap(InputCanvas ic, KeyCode? newKey)
         {
-            KeyCode? big = ic.up.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            KeyCode? swapped = ic.up.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.down.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.down.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.left.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.left.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.right.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.right.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.shoot.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.shoot.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.throwGun.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.throwGun.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
-            big = ic.jump.SwapKey(newKey, this.Txt);
-            if (big.HasValue)
+            swapped = ic.jump.SwapKey(newKey, this.Txt);
+            if (swapped.HasValue)
             {
                 ic.RewriteValues();
-                this.Txt = big;
+                this.Txt = swapped;
                 return true;
             }
 
@@ -136,7 +136,7 @@ namespace Calretro.Game.Gui
         {
             while (true)
             {
-                if (PropertyKey.IsKeyRight(this.isKeyPress, true) || this.IsSomeButtonPressed)
+                if (PropertyKey.IsKeyRight(this.pressedKey, true) || this.IsSomeButtonPressed)
                     if (this.isKeyActive)
                     {
                         this.state.SetState(this.StWaitForKey);
@@ -151,7 +151,7 @@ namespace Calretro.Game.Gui
         {
             while (true)
             {
-                var key = this.isKeyPress;
+                var key = this.pressedKey;
                 if (key != null)
                 {
                     if (PropertyKey.IsKeyRight(key, false))
