@@ -57,7 +57,6 @@ namespace Calretro.Game.Gui.Units
         private IEnumerator<bool> StIdle()
         {
             InputControl ic = SingleDontDestroy<InputControl>.instance;
-            float direction = 0;
 
             if (ic != null)
             {
@@ -67,10 +66,9 @@ namespace Calretro.Game.Gui.Units
 
             while (true)
             {
-                float tmp;
-                if (this.isSelected && !this.labelResolution.isPress && (tmp = this.inputDirection) != 0)
+                float direction;
+                if (this.isSelected && !this.labelResolution.isPress && (direction = this.inputDirection) != 0)
                 {
-                    direction = tmp;
                     this.state.SetStorage("input", direction);
                     this.state.SetState(this.StChange);
                     break;
