@@ -10,7 +10,7 @@ namespace Calretro.Game.Gui
 
         public virtual bool isSomeoneDies { get { return false; } }
 
-        protected UICach uiCach;
+        protected UICash uiCash;
         private Calretro.Game.Gui.GameGUI.Fuel.UIFuel uiFuel;
         private UIShoes uiShoes;
         private Calretro.Game.Gui.GameGUI.Grenades.UIGrenade uiGrenade;
@@ -20,7 +20,7 @@ namespace Calretro.Game.Gui
             base.Awake();
             if (SingleTemp<GUIManager>.instance == this)
             {
-                this.uiCach = UICach.Build(this.transform);
+                this.uiCash = UICash.Build(this.transform);
                 this.uiFuel = Calretro.Game.Gui.GameGUI.Fuel.UIFuel.Build(this.transform, null);
                 this.uiShoes = UIShoes.Build(this.transform, null);
                 this.uiGrenade = Calretro.Game.Gui.GameGUI.Grenades.UIGrenade.Build(this.transform, null);
@@ -41,10 +41,10 @@ namespace Calretro.Game.Gui
 
         public virtual void SetClonerActive(Calretro.Game.Units.Player.Guy guy, bool val) { }
 
-        public virtual void SetCachCount(Calretro.Game.Units.Player.Guy guy, int val)
+        public virtual void SetCashCount(Calretro.Game.Units.Player.Guy guy, int val)
         {
-            if (this.uiCach != null)
-                this.uiCach.Text = val.ToString();
+            if (this.uiCash != null)
+                this.uiCash.Text = val.ToString();
         }
 
         public virtual void SetFuelCount(Calretro.Game.Units.Player.Guy guy, int val)

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Calretro.Game.Gui
 {
-	public class UICach
+	public class UICash
 	{
 		private static readonly string NAME = "UI_Cash";
 		private static readonly string COUNT = "_count";
@@ -21,7 +21,7 @@ namespace Calretro.Game.Gui
 			}
 		}
 
-		public static UICach Build(Transform root)
+		public static UICash Build(Transform root)
 		{
 			Transform ptrUiCash = root.FindChild(NAME);
 			if (!ptrUiCash)
@@ -35,7 +35,7 @@ namespace Calretro.Game.Gui
 			if(txt==null)
 				return null;
 
-			return new UICach() { txt=txt };
+			return new UICash() { txt=txt };
 		}
 	}
 

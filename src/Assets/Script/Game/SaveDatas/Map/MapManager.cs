@@ -33,7 +33,7 @@ namespace Calretro.Game.SaveDatas.Map
 			{
 				_currentCollectedCoins = value;
 				if (GUIManager.instance != null)
-					GUIManager.instance.SetCachCount(null, _currentCollectedCoins);
+					GUIManager.instance.SetCashCount(null, _currentCollectedCoins);
 			}
 		}
 		

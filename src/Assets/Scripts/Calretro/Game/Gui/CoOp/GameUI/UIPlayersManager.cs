@@ -45,10 +45,10 @@ namespace Calretro.Game.Gui.CoOp.GameUI
             this.ShowView(guy, "cloner", val);
         }
 
-        public override void SetCachCount(Guy guy, int val)
+        public override void SetCashCount(Guy guy, int val)
         {
             this.cashCount = val;
-            base.SetCachCount(guy, val);
+            base.SetCashCount(guy, val);
         }
 
         private void ShowView(Guy guy, string name, bool show)
