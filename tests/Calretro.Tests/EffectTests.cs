@@ -395,11 +395,11 @@ namespace Calretro.Tests
                 pc = Thing("KeysHint", false);
                 android = Thing("TouchHint", false);
                 ios = Thing("IosHint", false);
-                new GameObject("BuildUnits").AddComponent<FxActiveObiectBuild>().groups = new[]
+                new GameObject("BuildUnits").AddComponent<FxActiveObjectBuild>().groups = new[]
                 {
-                    new FxActiveObiectBuild.UnitsGroup { buildVersion = FxActiveObiectBuild.BuildVersion.pc, units = new[] { pc } },
-                    new FxActiveObiectBuild.UnitsGroup { buildVersion = FxActiveObiectBuild.BuildVersion.android, units = new[] { null, android } },
-                    new FxActiveObiectBuild.UnitsGroup { buildVersion = FxActiveObiectBuild.BuildVersion.ios, units = new[] { ios } }
+                    new FxActiveObjectBuild.UnitsGroup { buildVersion = FxActiveObjectBuild.BuildVersion.pc, units = new[] { pc } },
+                    new FxActiveObjectBuild.UnitsGroup { buildVersion = FxActiveObjectBuild.BuildVersion.android, units = new[] { null, android } },
+                    new FxActiveObjectBuild.UnitsGroup { buildVersion = FxActiveObjectBuild.BuildVersion.ios, units = new[] { ios } }
                 };
             });
 

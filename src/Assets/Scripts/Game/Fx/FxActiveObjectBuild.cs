@@ -1,7 +1,7 @@
 using UnityEngine;
 
 namespace Calretro.Game.Fx {
-	public class FxActiveObiectBuild : MonoBehaviour {
+	public class FxActiveObjectBuild : MonoBehaviour {
 		
 		public enum BuildVersion {
 			pc,
