@@ -54,25 +54,25 @@ namespace Calretro.Game.Fx
                     {
                         case ComponentType.Script:
                             if (value && unit.turnAfterTime > 0f)
-                                StartCoroutine(SwichDelayComponent(unit.target.GetComponent<MonoBehaviour>(), unit.turnAfterTime, b));
+                                StartCoroutine(SwitchDelayComponent(unit.target.GetComponent<MonoBehaviour>(), unit.turnAfterTime, b));
                             else unit.target.GetComponent<MonoBehaviour>().enabled = b;
                             break;
 
                         case ComponentType.GameObject:
                             if (value && unit.turnAfterTime > 0f)
-                                StartCoroutine(SwichDelayGameObject(unit.target, unit.turnAfterTime, b));
+                                StartCoroutine(SwitchDelayGameObject(unit.target, unit.turnAfterTime, b));
                             else unit.target.SetActive(b);
                             break;
 
                         case ComponentType.Animation:
                             if (value && unit.turnAfterTime > 0f)
-                                StartCoroutine(SwichDelayAnimation(unit.target.GetComponent<Animation>(), unit.turnAfterTime, b));
+                                StartCoroutine(SwitchDelayAnimation(unit.target.GetComponent<Animation>(), unit.turnAfterTime, b));
                             else if (b) unit.target.GetComponent<Animation>().Play(); else unit.target.GetComponent<Animation>().Stop();
                             break;
 
                         case ComponentType.Audio:
                             if (value && unit.turnAfterTime > 0f)
-                                StartCoroutine(SwichDelayAudio(unit.target.GetComponent<AudioSource>(), unit.turnAfterTime, b));
+                                StartCoroutine(SwitchDelayAudio(unit.target.GetComponent<AudioSource>(), unit.turnAfterTime, b));
                             else if (b) unit.target.GetComponent<AudioSource>().Play(); else unit.target.GetComponent<AudioSource>().Stop();
                             break;
                     }
@@ -101,22 +101,22 @@ namespace Calretro.Game.Fx
                 StartCoroutine(SearchUnit());
         }
 
-        protected IEnumerator SwichDelayComponent(MonoBehaviour component, float time, bool action)
+        protected IEnumerator SwitchDelayComponent(MonoBehaviour component, float time, bool action)
         {
             yield return new WaitForSeconds(time);
             component.enabled = action;
         }
-        protected IEnumerator SwichDelayGameObject(GameObject gameObject, float time, bool action)
+        protected IEnumerator SwitchDelayGameObject(GameObject gameObject, float time, bool action)
         {
             yield return new WaitForSeconds(time);
             gameObject.SetActive(action);
         }
-        protected IEnumerator SwichDelayAnimation(Animation anim, float time, bool action)
+        protected IEnumerator SwitchDelayAnimation(Animation anim, float time, bool action)
         {
             yield return new WaitForSeconds(time);
             if (action) anim.Play(); else anim.Stop();
         }
-        protected IEnumerator SwichDelayAudio(AudioSource audio, float time, bool action)
+        protected IEnumerator SwitchDelayAudio(AudioSource audio, float time, bool action)
         {
             yield return new WaitForSeconds(time);
             if (action) audio.Play(); else audio.Stop();
