@@ -9,7 +9,7 @@ public class FXWave : MonoBehaviour {
 	public Vector2 wawesScale = new Vector2(0.25f, 1.5f);
 	public Vector2 border = Vector2.zero;
 	
-	private Vector3[] mBaseVercs;
+	private Vector3[] mBaseVertices;
 	private MeshFilter mMeshFilter;
 	private Mesh mMesh;
 	
@@ -17,7 +17,7 @@ public class FXWave : MonoBehaviour {
 		
 		mMeshFilter = GetComponent<MeshFilter>();
 		mMesh = mMeshFilter.mesh;
-		mBaseVercs = mMesh.vertices;
+		mBaseVertices = mMesh.vertices;
 		
 	}
 	
@@ -27,11 +27,11 @@ public class FXWave : MonoBehaviour {
 		float timeSpeed1 = Time.time * speed + 0.1365143f;
 		float timeSpeed2 = Time.time * speed + 1.21688f;
 		
-		int count = mBaseVercs.Length;
+		int count = mBaseVertices.Length;
 		int x, y;
 		for (int i = 0; i < count; i++) {
 			
-			vertex = mBaseVercs[i];
+			vertex = mBaseVertices[i];
 			
 			y = (int)(i / border.x);
 			x = i - (int)(y * border.x);
@@ -42,10 +42,10 @@ public class FXWave : MonoBehaviour {
 		
 			vertex.y = Mathf.PerlinNoise(timeSpeed1 + vertex.x * wawesScale.x, timeSpeed2 + vertex.z * wawesScale.y) * scale;
 		
-			mBaseVercs[i] = vertex;
+			mBaseVertices[i] = vertex;
 		}
 		
-		mMesh.vertices = mBaseVercs;
+		mMesh.vertices = mBaseVertices;
 		mMesh.RecalculateNormals();
 		mMesh.RecalculateBounds();
 		

@@ -10,12 +10,12 @@ namespace Calretro.Game.Gui
 		{
 			Transform shoesCount = root.FindChild("_jumps");
 			List<GameObject> tmp = new List<GameObject>();
-			Transform chield = null;
+			Transform child = null;
 			for(int i=0, count=shoesCount.childCount; i<count; ++i)
 			{
-				chield = shoesCount.FindChild((i+1).ToString());
-				if(chield!=null)
-					tmp.Add(chield.gameObject);
+				child = shoesCount.FindChild((i+1).ToString());
+				if(child!=null)
+					tmp.Add(child.gameObject);
 			}
 			points = tmp.ToArray();
 		}

@@ -7,7 +7,7 @@ namespace Calretro.Game.Gui.GameGUI.Grenades
 	/// </summary>
 	class UIGrenadePoints
 	{
-		private static readonly string FUEL_POINTS = "_granade";
+		private static readonly string GRENADE_POINTS = "_granade";
 
 		GameObject[] points;
 		int _pointsCount;
@@ -36,20 +36,20 @@ namespace Calretro.Game.Gui.GameGUI.Grenades
 
 		public static UIGrenadePoints Build(Transform root)
 		{
-			Transform ptrPoints = root.FindChild(FUEL_POINTS);
+			Transform ptrPoints = root.FindChild(GRENADE_POINTS);
 			if(!ptrPoints)
 				return null;
 			if (ptrPoints.childCount < 10)
 				return null;
 			
 			GameObject[] points = new GameObject[15];
-			Transform chield = null;
+			Transform child = null;
 			//построить массив(будем обращаться как к числам в простасти 1-10 ), 
 			for(int i=1, count=ptrPoints.childCount; i<=count; ++i)
 			{
-				chield = ptrPoints.FindChild("f"+i);
-				if(chield!=null)
-					points[i - 1] = chield.gameObject;
+				child = ptrPoints.FindChild("f"+i);
+				if(child!=null)
+					points[i - 1] = child.gameObject;
 			}
 
 			return new UIGrenadePoints() { points=points };

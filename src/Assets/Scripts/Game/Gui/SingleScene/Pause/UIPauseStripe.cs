@@ -32,7 +32,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		PropertyControl key;
 
 		Color backupColor;
-		UIPauseChoose chosse;
+		UIPauseChoose choose;
 
 		/// <summary>
 		/// Нажимаем в любом направлении
@@ -142,7 +142,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			txtReset = transform.FindChild("reset").gameObject;
 
 			parent = transform.parent.GetComponent<UIPauseLevel>();
-			chosse = transform.FindChild("Choose").GetComponent<UIPauseChoose>();
+			choose = transform.FindChild("Choose").GetComponent<UIPauseChoose>();
 		}
 
 		public void Start()
@@ -331,15 +331,15 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		IEnumerator<bool> StPressExit()
 		{
 
-			chosse.isShow = true;
+			choose.isShow = true;
 			while(true)
 			{
-				if(chosse.usedResult == UIPauseChoose.UsedResult.yes)
+				if(choose.usedResult == UIPauseChoose.UsedResult.yes)
 				{
 					state.SetState(StGoExit);
 					break;
 				}
-				if(chosse.usedResult == UIPauseChoose.UsedResult.no)
+				if(choose.usedResult == UIPauseChoose.UsedResult.no)
 				{
 					state.SetState(StIdleExit);
 					break;
@@ -347,7 +347,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 				yield return true;
 			}
 
-			chosse.isShow = false;
+			choose.isShow = false;
 		}
 
 		IEnumerator<bool> StGoExit()
