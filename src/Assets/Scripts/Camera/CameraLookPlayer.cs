@@ -51,7 +51,7 @@ namespace Calretro.Game.Camera
 		public KeepCameraZone		keepZoneSecond;
 		public TightenUpZone		tightenUpZone;
 
-		private List<ClamZone> 		clampZones = new List<ClamZone>();
+		private List<ClampZone> 		clampZones = new List<ClampZone>();
 		private List<Player>		allPlayers = new List<Player>();
 		private LinkedList<Player>	allRemovePlayers = new LinkedList<Player>();
 		private LinkedList<Player>	allAddPlayers = new LinkedList<Player>();
@@ -100,7 +100,7 @@ namespace Calretro.Game.Camera
 					var cam_dis	= pl_pos + backupZPosition;
 					var clamp_pos	= zone.DisplacementCamera(cam_pos) + cam_dis - cam_pos;
 					var m			= clamp_pos * 0.095f + pl_ve * 0.01f;
-					return (Vector3)zone.Clamp(CheckOrYouAreClamZone(m));
+					return (Vector3)zone.Clamp(CheckOrYouAreClampZone(m));
 				}
 				return Vector3.zero;
 			}
@@ -169,13 +169,13 @@ namespace Calretro.Game.Camera
 			}
 		}
 
-		public void OnTeleportPosition(Vector2 positon, string limitName)
+		public void OnTeleportPosition(Vector2 position, string limitName)
 		{
-			var mov = positon - (Vector2)transform.position;
+			var mov = position - (Vector2)transform.position;
 			transform.Translate(mov);
 			
-			zone.OnTeleport(positon, limitName);
-			teleportedPosition = positon;
+			zone.OnTeleport(position, limitName);
+			teleportedPosition = position;
 		}
 		
 #region MonoBehavior
@@ -260,7 +260,7 @@ namespace Calretro.Game.Camera
 		{
 			if(!clampZones.Exists( x => { return x.zone == zone; }))
 			{
-				clampZones.Add(new ClamZone(zone, zone.stopOx ? 0 : 1, zone.stopOy ? 0 : 1));
+				clampZones.Add(new ClampZone(zone, zone.stopOx ? 0 : 1, zone.stopOy ? 0 : 1));
 			}
 		}
 
@@ -270,7 +270,7 @@ namespace Calretro.Game.Camera
 			if(v != null) { clampZones.Remove(v); }
 		}
 		
-		private Vector2 CheckOrYouAreClamZone(Vector2 move)
+		private Vector2 CheckOrYouAreClampZone(Vector2 move)
 		{
 			float xr = 1;
 			float yr = 1;
@@ -287,13 +287,13 @@ namespace Calretro.Game.Camera
 		}
 	}
 
-	class ClamZone
+	class ClampZone
 	{
 		public float x;
 		public float y;
 		public StopMovingZone zone;
 
-		public ClamZone(StopMovingZone z, float x, float y)
+		public ClampZone(StopMovingZone z, float x, float y)
 		{ 
 			this.x = x; 
 			this.y = y; 
