@@ -89,7 +89,7 @@ namespace Calretro.Game.Camera
 					
 					var cam_pos	= tform.position;
 
-					if(teleportedPosition != null && Vector2.Distance(cam_pos, (Vector2)teleportedPosition.Value) > 0)
+					if(teleportedPosition != null && Vector2.Distance(cam_pos, teleportedPosition.Value) > 0)
 					{
 						tform.Translate(Vector3.zero);
 						cam_pos = teleportedPosition.Value + backupZPosition;
@@ -100,7 +100,7 @@ namespace Calretro.Game.Camera
 					var cam_dis	= pl_pos + backupZPosition;
 					var clamp_pos	= zone.DisplacementCamera(cam_pos) + cam_dis - cam_pos;
 					var m			= clamp_pos * 0.095f + pl_ve * 0.01f;
-					return (Vector3)zone.Clamp(CheckOrYouAreClampZone(m));
+					return zone.Clamp(CheckOrYouAreClampZone(m));
 				}
 				return Vector3.zero;
 			}

@@ -83,7 +83,7 @@ namespace Calretro.Game.Fx
 
             do
             {
-                GameObject g = Instantiate(cloneRandomObject, transform.position, isWithoutRotation ? Quaternion.identity : transform.rotation) as GameObject;
+                GameObject g = Instantiate(cloneRandomObject, transform.position, isWithoutRotation ? Quaternion.identity : transform.rotation);
                 g.SetActive(true);
 
                 HoldClone(g);

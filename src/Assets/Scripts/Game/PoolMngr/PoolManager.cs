@@ -72,7 +72,7 @@ public class PoolManager : MonoBehaviour {
             }
 
 			for (int c = 0; c < items[i].count; c++) {
-				tmpObj = (GameObject)GameObject.Instantiate(items[i].prefab );
+				tmpObj = GameObject.Instantiate(items[i].prefab );
 				tmpObj.name = items[i].prefab.name;
 
                 Push(tag, tmpObj);
@@ -156,7 +156,7 @@ public class PoolManager : MonoBehaviour {
         else
         {
             PoolItem item = (PoolItem)prefabsList[tag];
-            GameObject obj = (GameObject)GameObject.Instantiate(item.prefab);
+            GameObject obj = GameObject.Instantiate(item.prefab);
             obj.name = tag;
             item.count ++;
 

@@ -47,7 +47,7 @@ namespace Calretro.Game.PoolMngr {
 		public bool MakeCopy(Transform root){
 			findUnit = root.FindChild (name);
 			if (findUnit != null) {
-				saveUnit = (GameObject)GameObject.Instantiate (findUnit.gameObject);
+				saveUnit = GameObject.Instantiate (findUnit.gameObject);
 				
 				if (saveUnit != null) {
 					
