@@ -86,7 +86,7 @@ namespace Calretro.Tests
         public void KilledOutrightWhileItBlinksItStaysHidden()
         {
             StartLevel();
-            guy.OnResulection(new Vector2(6f, 0.8f), new Guy.Data(), 0);
+            guy.OnResurrection(new Vector2(6f, 0.8f), new Guy.Data(), 0);
             Host.Run(0.2f);
             guy.OnInstancKill(new HitMessage());
             for (float t = 0f; t < guy.dieTime - 0.1f; t += Engine.frameTime)

@@ -121,7 +121,7 @@ namespace Calretro.Game.Units.Teleports
                     player1Data = guyData.Find(x => x.guyName == currentGuy.name && x.guyId == currentGuy.id);
                     if (player1Data != null)
                     {
-                        currentGuy.OnResulection(toPosition, player1Data, this.grenadeCurrentThrow);
+                        currentGuy.OnResurrection(toPosition, player1Data, this.grenadeCurrentThrow);
                     }
                 }
             }

@@ -119,7 +119,7 @@ namespace Calretro.Game.Units.Player {
 
             Properties.ChangeProperty += mgAnims.ReportWhenProfChange;
             if(mgHelmet != null)
-                mgAnims.ChangeAnimEvet += mgHelmet.SetAnim;
+                mgAnims.ChangeAnimEvent += mgHelmet.SetAnim;
 
             Transform climb = transform.FindChild("climb");
             if(climb != null) {
@@ -298,7 +298,7 @@ namespace Calretro.Game.Units.Player {
             }
             Guy killer = hitMsg.ParentSender != null ? hitMsg.ParentSender.GetComponent<Guy>() : null;
             if(killer != null && killer != this)
-                killer.OnBulletHItSomething(this);
+                killer.OnBulletHitSomething(this);
             StartCoroutine(Die());
         }
 
@@ -381,7 +381,7 @@ namespace Calretro.Game.Units.Player {
         /// <summary>
         /// Comes back at a checkpoint with what it carried.
         /// </summary>
-        public void OnResulection(Vector2 position, Data data, int grenadeCurrentThrow) {
+        public void OnResurrection(Vector2 position, Data data, int grenadeCurrentThrow) {
             tme.position = position;
             if(data.gunNameA != null)
                 mgGuns.ActiveGunNameA = data.gunNameA;
@@ -420,7 +420,7 @@ namespace Calretro.Game.Units.Player {
         /// <summary>
         /// Told by a weapon of this player that it killed another player: in versus the kill counts, and at the best-of count the match ends.
         /// </summary>
-        public void OnBulletHItSomething(Guy other) {
+        public void OnBulletHitSomething(Guy other) {
             GUIMPManager mp = SingleTemp<GUIMPManager>.instance;
             if(mp == null || mgMultiContainer == null)
                 return;

@@ -22,7 +22,7 @@ namespace Calretro.Game.Units.Player {
 
 
         public delegate void DelChangeAnimation(Guy player);
-        public event DelChangeAnimation ChangeAnimEvet;
+        public event DelChangeAnimation ChangeAnimEvent;
         //=======================================
         public void SetAnimIdle() {
             string current = CurrentClipName;
@@ -34,8 +34,8 @@ namespace Calretro.Game.Units.Player {
             }
 
             CurrentState = GuyAnim.States.idle;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void SetAnimMove() {
             string current = CurrentClipName;
@@ -46,40 +46,40 @@ namespace Calretro.Game.Units.Player {
             }
 
             CurrentState = GuyAnim.States.move;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void SetAnimFall() {
             SetAnimationClip(guy.Properties.IsNothing ? "fall" : "fall_gun");
             CurrentState = GuyAnim.States.fall;
 
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void SetAnimJump() {
             SetAnimationClip(guy.Properties.IsNothing ? "jump" : "jump_gun");
             CurrentState = GuyAnim.States.jump;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
 
         public void SetAnimClimbHold() {
             SetAnimationClip("edge");
             CurrentState = GuyAnim.States.climbHold;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void SetAnimKnife() {
             SetAnimationClipAndTime("attack");
             CurrentState = GuyAnim.States.knife;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void SetAnimGrenade() {
             SetAnimationClipAndTime("guy_granade");
             CurrentState = GuyAnim.States.grenade;
-            if(ChangeAnimEvet != null)
-                ChangeAnimEvet(guy);
+            if(ChangeAnimEvent != null)
+                ChangeAnimEvent(guy);
         }
         public void Start() {
             CurrentState = GuyAnim.States.nothing;

@@ -108,7 +108,7 @@ namespace Calretro.Game.Units.Player.Shoes {
 					|| (currentEnemySta && currentEnemySta.ignoreBoots)) { continue; }
 				if (currentUnitHit && !units.Exists((x) => { return x == currentUnitHit; })) {
 					var ggg = currentUnitHit as Guy;
-					if (ggg != null && !ggg.mgHelmet.IsActive && !ggg.isBlinking) { guy.OnBulletHItSomething(ggg); }
+					if (ggg != null && !ggg.mgHelmet.IsActive && !ggg.isBlinking) { guy.OnBulletHitSomething(ggg); }
 					currentUnitHit.OnHit(hitMsg);
 					units.Add(currentUnitHit);
 				}
