@@ -174,7 +174,7 @@ public static class Equipment
         go.SetActive(false);
         go.tag = kind.name;
         Side(go.transform, Gun.SIDE_LEFT, -1f, kind.barrels);
-        Side(go.transform, Gun.SIDE_RIGH, 1f, kind.barrels);
+        Side(go.transform, Gun.SIDE_RIGHT, 1f, kind.barrels);
         go.AddComponent<AudioSource>();
         var gun = go.AddComponent<Gun>();
         gun.bullet = BulletPrefab;

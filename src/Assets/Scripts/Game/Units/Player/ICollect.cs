@@ -31,13 +31,13 @@ namespace Calretro.Game.Units.Player {
                 if(OnActionTake(c)) {
                     gameObject.SetActive(false);
                     if(catchEffect) {
-                        PoolManager.Instance.StartCoroutine(ShowCatchEfekt());
+                        PoolManager.Instance.StartCoroutine(ShowCatchEffect());
                     }
                 }
             }
         }
 
-        IEnumerator ShowCatchEfekt() {
+        IEnumerator ShowCatchEffect() {
             GameObject go = PoolManager.Instance.Pull(catchEffect, tme.position, Quaternion.identity);
 
             yield return new WaitForSeconds(effectTime);

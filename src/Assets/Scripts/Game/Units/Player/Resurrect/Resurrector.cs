@@ -33,7 +33,7 @@ namespace Calretro.Game.Units.Player.Resurrect {
 						break;
 					}
 				case Views.loaded: {
-						StartCoroutine(ShowLodaded());
+						StartCoroutine(ShowLoaded());
 						break;
 					}
 				default: {
@@ -61,7 +61,7 @@ namespace Calretro.Game.Units.Player.Resurrect {
 
 		public void Update() { if (state) { state.Update(); } }
 
-		private System.Collections.IEnumerator ShowLodaded() {
+		private System.Collections.IEnumerator ShowLoaded() {
 			viewUsed.SetActive(false);
 			viewLoaded.SetActive(true);
 			yield return new WaitForSeconds(timeShowGet);

@@ -44,7 +44,7 @@ namespace Calretro.Game.Units.Player.Shoes {
 			set {
 				isInitiate = true;
 				if (_isActive && !value) {
-					PoolManager.Instance.StartCoroutine(OutEfect());
+					PoolManager.Instance.StartCoroutine(OutEffect());
 					fx.SetActive(false);
 					if (Singleton.SingleTemp<Gui.GUIManager>.instance != null) {
 						Singleton.SingleTemp<Gui.GUIManager>.instance.SetShoesShow(guy, false);
@@ -107,13 +107,13 @@ namespace Calretro.Game.Units.Player.Shoes {
 				if ((currentBox && currentBox.notAffect.shoes)
 					|| (currentEnemySta && currentEnemySta.ignoreBoots)) { continue; }
 				if (currentUnitHit && !units.Exists((x) => { return x == currentUnitHit; })) {
-					var ggg = currentUnitHit as Guy;
-					if (ggg != null && !ggg.mgHelmet.IsActive && !ggg.isBlinking) { guy.OnBulletHitSomething(ggg); }
+					var otherGuy = currentUnitHit as Guy;
+					if (otherGuy != null && !otherGuy.mgHelmet.IsActive && !otherGuy.isBlinking) { guy.OnBulletHitSomething(otherGuy); }
 					currentUnitHit.OnHit(hitMsg);
 					units.Add(currentUnitHit);
 				}
 				if (isHit) { continue; }
-				if (effect.particle) { StartCoroutine(ShowEfect()); }
+				if (effect.particle) { StartCoroutine(ShowEffect()); }
 				if ((currentHitCount -= 1) <= 0) { IsActive = false; }
 
 				if (Singleton.SingleTemp<Gui.GUIManager>.instance != null) {
@@ -126,13 +126,13 @@ namespace Calretro.Game.Units.Player.Shoes {
 			return isHit;
 		}
 
-		private IEnumerator ShowEfect() {
+		private IEnumerator ShowEffect() {
 			var go = PoolManager.Instance.Pull(effect.particle, (Vector3)((Vector2)transform.position + effect.position), Quaternion.identity);
 			yield return new WaitForSeconds(effect.time);
 			PoolManager.Instance.Push(go);
 		}
 
-		private IEnumerator OutEfect() {
+		private IEnumerator OutEffect() {
 			var go = PoolManager.Instance.Pull(outObject, (Vector3)(Vector2)transform.position, Quaternion.identity);
 			yield return new WaitForSeconds(4f);
 			PoolManager.Instance.Push(go);

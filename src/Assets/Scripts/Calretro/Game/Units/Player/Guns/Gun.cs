@@ -17,7 +17,7 @@ namespace Calretro.Game.Units.Player.Guns
 	public class Gun : MonoBehaviour
 	{
 		public static readonly string SIDE_LEFT = "left";
-		public static readonly string SIDE_RIGH = "right";
+		public static readonly string SIDE_RIGHT = "right";
 
 		public GameObject bullet;
 		public GameObject bulletShell;
@@ -29,7 +29,7 @@ namespace Calretro.Game.Units.Player.Guns
 
 		GunDirectionPart gunLeftSide;
 		GunDirectionPart gunRightSide;
-		GunDirectionPart currenDirectionPart;
+		GunDirectionPart currentDirectionPart;
 		List<SoundUnitGun>[] unitSounds = new List<SoundUnitGun>[3];
 		
 		AudioSource source;
@@ -69,7 +69,7 @@ namespace Calretro.Game.Units.Player.Guns
 		public void Awake () 
 		{
 			gunLeftSide = transform.FindChild (SIDE_LEFT).GetComponent < GunDirectionPart> ();
-			gunRightSide = transform.FindChild (SIDE_RIGH).GetComponent < GunDirectionPart> ();
+			gunRightSide = transform.FindChild (SIDE_RIGHT).GetComponent < GunDirectionPart> ();
 			source = GetComponent < AudioSource> ();
 			unitSounds [0] = new List <SoundUnitGun>();
 			unitSounds [1] = new List <SoundUnitGun>();
@@ -91,13 +91,13 @@ namespace Calretro.Game.Units.Player.Guns
 			if (GuyParent.IsControlFire && Time.time > currentWaitTime) 
 			{
 				currentWaitTime = Time.time + repeatTime;
-				currenDirectionPart = gunRightSide;
+				currentDirectionPart = gunRightSide;
 				
 				if (GuyParent.Direction.x < 0) {
-					currenDirectionPart = gunLeftSide;
+					currentDirectionPart = gunLeftSide;
 				}
 				
-				currenDirectionPart.Shoot (bullet, bulletShell, randomlyShoot, rotateBullet);
+				currentDirectionPart.Shoot (bullet, bulletShell, randomlyShoot, rotateBullet);
 				
 				PlaySound (SoundType.fire);
 			}

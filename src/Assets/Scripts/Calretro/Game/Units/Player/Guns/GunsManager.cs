@@ -219,9 +219,9 @@ namespace Calretro.Game.Units.Player.Guns
 			
 		}
 		
-		Gun GetGun (GunsList activGun)
+		Gun GetGun (GunsList activeGun)
 		{
-			switch (activGun) {
+			switch (activeGun) {
 				case GunsList.heavy:
 				return gunHeavy;
 				case GunsList.laser:
@@ -239,7 +239,7 @@ namespace Calretro.Game.Units.Player.Guns
 				case GunsList.blaster:
 				return gunBlaster;
 				default:
-				Debug.LogError(string.Format("GunsManager: GetGun - i don't have instance of gun in gun list [ {0}:{1} ]", (int)activGun, activGun.ToString()));
+				Debug.LogError(string.Format("GunsManager: GetGun - i don't have instance of gun in gun list [ {0}:{1} ]", (int)activeGun, activeGun.ToString()));
 				break;
 			}
 			

@@ -20,7 +20,7 @@ namespace Calretro.Game.Units.Player.Guns
 
 		public void OnSwich ()
 		{
-			StartCoroutine (Swich());
+			StartCoroutine (Switch());
 		}
 
 		public void OnDisable()
@@ -45,7 +45,7 @@ namespace Calretro.Game.Units.Player.Guns
 			renderers[0].enabled = true;
 		}
 		
-		IEnumerator Swich ()
+		IEnumerator Switch ()
 		{
 			if (renderers [1] != null) {
 				renderers[0].enabled = false;
