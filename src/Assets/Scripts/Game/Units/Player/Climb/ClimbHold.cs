@@ -98,7 +98,7 @@ namespace Calretro.Game.Units.Player.Climb
 					Vector2 offsetLeft = new Vector2(-(box.size.x * .5f) * scale.x, 0);
 					Vector2 offsetRight = new Vector2((box.size.x * .5f) * scale.x, 0);			
 					
-					Vector2 start = (Vector2)ground.transform.position;
+					Vector2 start = ground.transform.position;
 					start += box.offset + offsetTop;
 					
 					if (Vector2.Distance(start + offsetLeft, p) <= r)

@@ -72,7 +72,7 @@ namespace Calretro.Game.Units.Player.Helmet {
         public void OnHit() {
             if(currentHelmet != null) {
                 float force = forceThrow * Utils.RandomRange(1f, 1.5f);
-                var el = Instantiate(helmetThrow, transform.position, Quaternion.identity) as GameObject;
+                var el = Instantiate(helmetThrow, transform.position, Quaternion.identity);
                 el.transform.FindChild(string.Format("{0}", currentHelmet.Name)).gameObject.SetActive(true);
 
                 directionThrow.x = Mathf.Abs(directionThrow.x) * (player.Direction.x < 0 ? 1 : -1);
@@ -103,8 +103,7 @@ namespace Calretro.Game.Units.Player.Helmet {
             if(currentHelmet != null) {
                 currentHelmet.Direction = player.Direction;
                 if(!player.IsGrounded) {
-                    Vector2 vel = playerBody.velocity;
-                    if(vel.y > 0 || player.IsStillJump) {
+                    if(playerBody.velocity.y > 0 || player.IsStillJump) {
                         if(results.Count < 1) {
                             Vector2 size = hits.area.size * 0.5f;
                             Vector2 origin = (Vector2)transform.position + hits.area.center;

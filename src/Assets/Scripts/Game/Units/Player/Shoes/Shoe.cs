@@ -127,13 +127,13 @@ namespace Calretro.Game.Units.Player.Shoes {
 		}
 
 		private IEnumerator ShowEffect() {
-			var go = PoolManager.Instance.Pull(effect.particle, (Vector3)((Vector2)transform.position + effect.position), Quaternion.identity);
+			var go = PoolManager.Instance.Pull(effect.particle, (Vector2)transform.position + effect.position, Quaternion.identity);
 			yield return new WaitForSeconds(effect.time);
 			PoolManager.Instance.Push(go);
 		}
 
 		private IEnumerator OutEffect() {
-			var go = PoolManager.Instance.Pull(outObject, (Vector3)(Vector2)transform.position, Quaternion.identity);
+			var go = PoolManager.Instance.Pull(outObject, (Vector2)transform.position, Quaternion.identity);
 			yield return new WaitForSeconds(4f);
 			PoolManager.Instance.Push(go);
 		}

@@ -87,7 +87,7 @@ namespace Calretro.Game.Units.Player.Guns
 					
 					if(b != null)
 					{
-						b.Throw((Vector2)pointBulletShells.position, pointBulletShells.localRotation * Vector2.up);
+						b.Throw(pointBulletShells.position, pointBulletShells.localRotation * Vector2.up);
 					}
 			}
 		}

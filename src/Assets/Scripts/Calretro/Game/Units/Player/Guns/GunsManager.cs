@@ -162,7 +162,7 @@ namespace Calretro.Game.Units.Player.Guns
 				throwDir.x = GuyParent.Direction.x < 0 ? potok : -potok;
 			}
 				
-			Gizmos.DrawRay ((Vector3)(this.gunThrowPosition + (Vector2)transform.position), (Vector3)throwDir);
+			Gizmos.DrawRay (this.gunThrowPosition + (Vector2)transform.position, throwDir);
 		}
 		
 		public void Awake ()
