@@ -9,11 +9,11 @@ namespace Calretro.Game.Units.Enemys.Thug
         public float jumpVerticalSpeed = 5f;
 
         public virtual bool isAttackContinues { get; private set; }
-        public JumpEye mgJumpEye { get; private set; }
+        public JumpEye jumpEye { get; private set; }
 
         public bool isCanJump
         {
-            get { return mgJumpEye.isCanJump; }
+            get { return jumpEye.isCanJump; }
         }
 
         protected override Vector2 ActiveSawSide
@@ -53,7 +53,7 @@ namespace Calretro.Game.Units.Enemys.Thug
 		{
             base.Start();
 
-            mgJumpEye = transform.FindChild("jump_eye").GetComponent<JumpEye>();
+            jumpEye = transform.FindChild("jump_eye").GetComponent<JumpEye>();
         }
 
         public virtual void JumpOverObstacle ()
