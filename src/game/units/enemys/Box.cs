@@ -116,7 +116,7 @@ namespace Calretro.Game.Units.Enemys
             int num;
             GameObject ret = null;
             RaycastHit2D hit;
-            Transform trasform = null;
+            Transform hitTransform = null;
             int layerObject = 0;
             for (int i = 0; i < 5; i++)
             {
@@ -127,11 +127,11 @@ namespace Calretro.Game.Units.Enemys
                     hit = hits[j];
                     if (hit.collider != GetComponent<Collider2D>())
                     {
-                        trasform = hit.transform;
-                        layerObject = trasform.gameObject.layer;
+                        hitTransform = hit.transform;
+                        layerObject = hitTransform.gameObject.layer;
                         if ((layerObject == LayersManager.LAYER_INDEX_ENEMY) || (layerObject == LayersManager.LAYER_INDEX_PLAYER))
                         {
-                            ret = trasform.gameObject;
+                            ret = hitTransform.gameObject;
                         }
                         else
                         {
@@ -231,15 +231,15 @@ namespace Calretro.Game.Units.Enemys
         #endregion
         #region collisions
 
-        public void OnCollisionStay2D(Collision2D units)
+        public void OnCollisionStay2D(Collision2D collision)
         {
-            GameObject enemy = units.gameObject;
-            Unit.UnitBase unit = enemy.GetComponent<Unit.UnitBase>();
+            GameObject other = collision.gameObject;
+            Unit.UnitBase unit = other.GetComponent<Unit.UnitBase>();
 
             if (unit == null)
             {
                 // This code umożliwiający poruszanie się Rigidbody2D na nieobjętym klasa UnitBase PO AKTUALNY ELEWATOR
-                Rigidbody2D rigidBody = enemy.GetComponent<Rigidbody2D>();
+                Rigidbody2D rigidBody = other.GetComponent<Rigidbody2D>();
                 if (rigidBody != null)
                 {
                     Vector2 speed = rigidBody.velocity;

@@ -25,7 +25,7 @@ namespace Calretro.Game.Units.Enemys
 		private Vector3 scaleLeft;
 		private Vector3 scaleRight;
 
-		private float waveDegre;
+		private float waveDegree;
 		private float startPositionY;
 		private float currentLiveTime;
 		private GameObject currentSmoke;
@@ -126,9 +126,9 @@ namespace Calretro.Game.Units.Enemys
 
 		public void FixedUpdate()
 		{
-			waveDegre = (waveDegre += Time.deltaTime * wave.speed) % 360f;
+			waveDegree = (waveDegree += Time.deltaTime * wave.speed) % 360f;
 			Vector2 position = tme.position;
-			position.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegre);
+			position.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegree);
 			tme.position = position;
 			tme.Translate(speedMove * Time.deltaTime * Direction.x, 0, 0);
 

@@ -168,8 +168,8 @@ namespace Calretro.Game.Units.Enemys
         public virtual void OnValidate()
         {
             float x = Sprite.localScale.x * -1.0f;
-            float ditXcurrent = Direction.x;
-            if(x < 0.0f && ditXcurrent < 0.0f || x > 0.0f && ditXcurrent > 0.0f) return;
+            float directionX = Direction.x;
+            if(x < 0.0f && directionX < 0.0f || x > 0.0f && directionX > 0.0f) return;
             SpriteScale = (direction == UnitBase.SideDirect.left) ? Vector3.left : Vector3.right;
         }
 

@@ -31,26 +31,26 @@ namespace Calretro.Game.Units.Enemys
         {
             get
             {
-                Vector2 extends = aboveArea.size * 0.5f;
+                Vector2 extents = aboveArea.size * 0.5f;
                 Vector2 pos = (Vector2)tme.position + aboveArea.center;
-                Collider2D[] allday = Physics2D.OverlapAreaAll( 
-                    pos - extends, pos + extends, LayersManager.LAYER_MASK_PLAYER
+                Collider2D[] guys = Physics2D.OverlapAreaAll( 
+                    pos - extents, pos + extents, LayersManager.LAYER_MASK_PLAYER
                 );
 
-                if(allday != null && allday.Length > 0)
+                if(guys != null && guys.Length > 0)
                 {
                     currentAboveArea = aboveArea;
                 }
                 else
                 {
-                    extends = aboveAreaSecond.size * 0.5f;
+                    extents = aboveAreaSecond.size * 0.5f;
                     pos = (Vector2)tme.position + aboveAreaSecond.center;
                     currentAboveArea = aboveAreaSecond;
-                    allday = Physics2D.OverlapAreaAll( 
-                        pos - extends, pos + extends, LayersManager.LAYER_MASK_PLAYER
+                    guys = Physics2D.OverlapAreaAll( 
+                        pos - extents, pos + extents, LayersManager.LAYER_MASK_PLAYER
                     );
                 }
-                return allday;
+                return guys;
             }
         }
 
@@ -213,12 +213,12 @@ namespace Calretro.Game.Units.Enemys
             List<Collider2D> collect = new List<Collider2D>(); 
             foreach(Collider2D guy in guysInDetection)
             {
-                bool isNotExist = false;
+                bool isInAbove = false;
                 foreach(Collider2D guyInAbove in guysInAbove)
                 {
-                    if(guy == guyInAbove) { isNotExist = true; break; }
+                    if(guy == guyInAbove) { isInAbove = true; break; }
                 }
-                if(!isNotExist) collect.Add(guy);
+                if(!isInAbove) collect.Add(guy);
             }
             return collect.ToArray();
         }

@@ -139,15 +139,15 @@ namespace Calretro.Game.Units.Enemys
 		{
 			base.OnDrawGizmos ();
 			
-			Transform armTranform = transform.FindChild("arm");
-			Transform shootpoint = armTranform.FindChild("point");
+			Transform armTransform = transform.FindChild("arm");
+			Transform shootpoint = armTransform.FindChild("point");
 			Vector3 direction = Direction;
 			Vector3 shootPos = shootpoint.position;
 			Vector3 up = transform.rotation * Vector3.up;
-			Vector3 shootDirection = armTranform.rotation * direction;
+			Vector3 shootDirection = armTransform.rotation * direction;
 			
 			Gizmos.color = Color.green;
-			Gizmos.DrawLine(armTranform.position, armTranform.position + up * 2);
+			Gizmos.DrawLine(armTransform.position, armTransform.position + up * 2);
 			Gizmos.color = Color.red;
 			Gizmos.DrawRay(shootPos, shootDirection);
 		}
@@ -177,9 +177,9 @@ namespace Calretro.Game.Units.Enemys
 		protected virtual void Shoot(Vector3 position, Vector3 direction)
 		{
 			GameObject instance = PoolManager.Instance.Pull(bullet, position , Quaternion.identity);				
-			BulletBase bLlitebase = instance.GetComponent<BulletBase>();
-			bLlitebase.RotateToDirectionMove = direction;
-			bLlitebase.Direction = direction;
+			BulletBase bulletBase = instance.GetComponent<BulletBase>();
+			bulletBase.RotateToDirectionMove = direction;
+			bulletBase.Direction = direction;
 			StartCoroutine(ShowmeObject());
 		}
 

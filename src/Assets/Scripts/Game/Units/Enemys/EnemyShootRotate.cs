@@ -16,7 +16,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			base.OnDrawGizmos ();
 			
-			Transform armTranform = transform.FindChild("arm");
+			Transform armTransform = transform.FindChild("arm");
 			Vector3 direction = Direction;
 			
 			Quaternion rotateArmMinAngle = Quaternion.AngleAxis(-shootAngle, Vector3.forward);			
@@ -26,8 +26,8 @@ namespace Calretro.Game.Units.Enemys
 			rotateArmMaxAngle = rotateArmMaxAngle * transform.rotation;
 
 			Gizmos.color = Color.magenta;
-			Gizmos.DrawRay(armTranform.position, rotateArmMinAngle * direction);
-			Gizmos.DrawRay(armTranform.position, rotateArmMaxAngle * direction);
+			Gizmos.DrawRay(armTransform.position, rotateArmMinAngle * direction);
+			Gizmos.DrawRay(armTransform.position, rotateArmMaxAngle * direction);
 		}
 
 		/// <summary>return true if arm can assign to the guy, and the arm will reverse to guy if possible</summary>

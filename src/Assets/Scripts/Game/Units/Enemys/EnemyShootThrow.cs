@@ -19,8 +19,8 @@ namespace Calretro.Game.Units.Enemys
 		{
 			base.OnDrawGizmos ();
 			
-			Transform armTranform = transform.FindChild("arm");
-			Transform shootpoint = armTranform.FindChild("point");
+			Transform armTransform = transform.FindChild("arm");
+			Transform shootpoint = armTransform.FindChild("point");
 			Gizmos.color = Color.green;
 			Gizmos.DrawCube(shootpoint.position, Vector3.one * 0.1f);
 		}
@@ -43,8 +43,8 @@ namespace Calretro.Game.Units.Enemys
 		{
 			GameObject guyObj = GameObject.FindWithTag("Player");
 			GameObject instance = PoolManager.Instance.Pull(bullet, position , Quaternion.identity);
-			Rigidbody2D bullitRigi = instance.GetComponent<Rigidbody2D>();
-			bullitRigi.WakeUp();
+			Rigidbody2D bulletBody = instance.GetComponent<Rigidbody2D>();
+			bulletBody.WakeUp();
 
 			if(!staticThrow)
 			{
@@ -52,7 +52,7 @@ namespace Calretro.Game.Units.Enemys
 				{
 					Vector2 origin = position;
 					Vector2 target = guyObj.transform.position;
-					bullitRigi.velocity = Utils.BallisticVel(origin, target, Utils.BallisticAngle(origin, target), bullitRigi.gravityScale);
+					bulletBody.velocity = Utils.BallisticVel(origin, target, Utils.BallisticAngle(origin, target), bulletBody.gravityScale);
 				}
 				else
 				{
@@ -64,9 +64,9 @@ namespace Calretro.Game.Units.Enemys
 
 			else
 			{
-				bullitRigi.velocity = ShootPointDirection.normalized * staticThrowSpeed;
+				bulletBody.velocity = ShootPointDirection.normalized * staticThrowSpeed;
 			}
-			bullitRigi.angularVelocity = Direction.x * -1000;
+			bulletBody.angularVelocity = Direction.x * -1000;
 			StartCoroutine(ShowmeObject());
 		}
 

@@ -130,10 +130,10 @@ namespace Calretro.Game.Units.Enemys
 			
 			if(guy)
 			{		
-				Vector3 desttoGuy =  guy.position - tme.position;
-				SideDirect sideToGuy = (desttoGuy.x < 0 ? SideDirect.left : SideDirect.right);
+				Vector3 directionToGuy =  guy.position - tme.position;
+				SideDirect sideToGuy = (directionToGuy.x < 0 ? SideDirect.left : SideDirect.right);
 				if(sideToGuy != direction)
-				Direction = desttoGuy;	
+				Direction = directionToGuy;	
 			}
 		}
 

@@ -421,7 +421,7 @@ namespace Calretro.Game.Units.Enemys
 
 			SetAnimationWaitForGuy ();
 
-			float watForGuy = waitForTargetTime + Time.time;
+			float waitForGuy = waitForTargetTime + Time.time;
 
 			while (true)
 			{
@@ -435,7 +435,7 @@ namespace Calretro.Game.Units.Enemys
 					state.SetState (StDestroy);
 					break;
 				}
-				else if (Time.time > watForGuy) {
+				else if (Time.time > waitForGuy) {
 
 					// agro
 					if (guyOnDetectionArea != null) {
