@@ -81,9 +81,9 @@ namespace Calretro.Game.Units.Enemys
             {
                 // Poniższy kod umożliwa tylko szukanie RayCast'a na głownych prostych
                 Vector2 size = ((BoxCollider2D)GetComponent<Collider2D>()).size;
-                Vector2 offset = ((BoxCollider2D)GetComponent<Collider2D>()).offset;
+                Vector2 offset = GetComponent<Collider2D>().offset;
                 float length = size.x * SHRINK_SIZE_X;
-                Vector2 p = (Vector2)transform.position;
+                Vector2 p = transform.position;
                 Vector2 pos = p + offset + new Vector2(-length * 0.5f, -size.y * 0.5f);
                 Vector2 dist = new Vector2(length / 4.0f, 0);
 
@@ -108,9 +108,9 @@ namespace Calretro.Game.Units.Enemys
                 return null;
             }
             Vector2 size = box.size;
-            Vector2 offset =  ((Collider2D)box).offset;
+            Vector2 offset =  box.offset;
             float length = size.x * SHRINK_SIZE_X;
-            Vector2 p = (Vector2)transform.position;
+            Vector2 p = transform.position;
             Vector2 dist = new Vector2(length / 4.0f, 0);
             Vector2 pos = p + offset + new Vector2(-length * 0.5f, -size.y * 0.5f);
             int num;
@@ -388,7 +388,7 @@ namespace Calretro.Game.Units.Enemys
         /// </summary>
         public override void DestroyMe()
         {
-            PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(destroyPrefab, (Vector2)transform.position, exploHitDirection ? Quaternion.FromToRotation(Vector3.up,hitMsg != null ? hitMsg.Speed : Vector2.zero) : Quaternion.identity, destroyPrefabTime, hitMsg)));
+            PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(destroyPrefab, transform.position, exploHitDirection ? Quaternion.FromToRotation(Vector3.up,hitMsg != null ? hitMsg.Speed : Vector2.zero) : Quaternion.identity, destroyPrefabTime, hitMsg)));
             base.DestroyMe();
 
         }

@@ -77,7 +77,7 @@ namespace Calretro.Game.Units.Enemys
                 // Wywołanie prefab "wybuchającego" targetu
                 if (diePrefabNormal != null)
                 {
-                    PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabNormal, (Vector2)transform.position, Quaternion.identity, timeDie, hitMsg)));
+                    PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabNormal, transform.position, Quaternion.identity, timeDie, hitMsg)));
                 }
             }
             else
@@ -87,14 +87,14 @@ namespace Calretro.Game.Units.Enemys
                 {
                     if (diePrefabFire != null)
                     {
-                        PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabFire, (Vector2)transform.position, DieDirection ? HitDirection : Quaternion.identity, timeDie, hitMsg)));
+                        PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabFire, transform.position, DieDirection ? HitDirection : Quaternion.identity, timeDie, hitMsg)));
                     }
                 }
                 else
                 {
                     if (diePrefabExplo != null)
                     {
-                        PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabExplo, (Vector2)transform.position, DieDirection ? HitDirection : Quaternion.identity, timeDie, hitMsg)));
+                        PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabExplo, transform.position, DieDirection ? HitDirection : Quaternion.identity, timeDie, hitMsg)));
                     }
                 }
             }

@@ -142,7 +142,7 @@ namespace Calretro.Game.Units.Enemys
 		public override void DestroyMe()
 		{
 			PoolManager.Instance.StartCoroutine(DestroySmoke());
-			PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabNormal, (Vector2)transform.position, Quaternion.identity, timeDie, new HitMessage().SetSpeed(Direction))));
+			PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabNormal, transform.position, Quaternion.identity, timeDie, new HitMessage().SetSpeed(Direction))));
 
 			if (GetComponent<Collider2D>())
 			{

@@ -195,7 +195,7 @@ namespace Calretro.Game.Units.Enemys
         {
             if(pause) return;
 
-            Vector2 pos = (Vector2)tme.position;
+            Vector2 pos = tme.position;
             currentVelocity = velocity;
 
             IsGrounded = CheckGround(pos, footLeft.localPosition, footRight.localPosition, footDistance);

@@ -112,7 +112,7 @@ namespace Calretro.Game.Units.Enemys
                 }
                 else if(!isDontMove && guyOnDetectionArea)
                 {
-                    Vector2 pos = (Vector2)guyOnDetectionArea.position;
+                    Vector2 pos = guyOnDetectionArea.position;
                     if(isRunnOpposite)
                     {
                         Direction = (tme.position.x - pos.x < 0) ? Vector3.left : Vector3.right;

@@ -90,7 +90,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			get
 			{
-				return (Vector2)(Arm.rotation * Direction);
+				return Arm.rotation * Direction;
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			get
 			{
-				return (Vector2)(tme.rotation * Vector3.up);
+				return tme.rotation * Vector3.up;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			get
 			{
-				return (Vector2)(tme.rotation * Vector3.down);
+				return tme.rotation * Vector3.down;
 			}
 		}
 

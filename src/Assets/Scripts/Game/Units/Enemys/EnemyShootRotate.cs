@@ -38,18 +38,18 @@ namespace Calretro.Game.Units.Enemys
 			if(guy == null)
 				return false;
 
-			Vector2 guyPos = (Vector2)guy.position;
+			Vector2 guyPos = guy.position;
 			Vector2 toGuy = guyPos - (Vector2)Arm.position;
 
 			if(Vector3.Dot(Direction, toGuy) > 0)
 			{
-				float angle = Vector2.Angle((Vector2)(tme.rotation * Direction), toGuy);
-				Quaternion finalAngle = Quaternion.FromToRotation(Direction, (Vector3)toGuy);
+				float angle = Vector2.Angle(tme.rotation * Direction, toGuy);
+				Quaternion finalAngle = Quaternion.FromToRotation(Direction, toGuy);
 
 				if(angle < shootAngle)
 				{
-					Vector2 finalDirection = (Vector2)(finalAngle * Direction);				
-					Vector2 currentDirection = (Vector2)(Arm.rotation * Direction);
+					Vector2 finalDirection = finalAngle * Direction;				
+					Vector2 currentDirection = Arm.rotation * Direction;
 					if(Vector2.Dot(currentDirection, finalDirection) > 0)
 					{
 						Arm.rotation = Quaternion.Lerp(Arm.rotation, finalAngle, 

@@ -112,7 +112,7 @@ namespace Calretro.Game.Units.Enemys
 			else Gizmos.DrawWireSphere(transform.position + (Vector3)areaCenter, range);
 			
 			Gizmos.color = Color.magenta;
-			Gizmos.DrawWireCube((Vector3)obstaclePosition, (Vector3)obstacleZone.size);
+			Gizmos.DrawWireCube(obstaclePosition, obstacleZone.size);
 		}
 
 		public virtual void LateUpdate()

@@ -32,7 +32,7 @@ namespace Calretro.Game.Units.Enemys.Thug
 			
 			if (area != null) {
 				
-				Gizmos.DrawWireCube ((Vector3)((Vector2)transform.position + area.center), area.size);
+				Gizmos.DrawWireCube ((Vector2)transform.position + area.center, area.size);
 			}
 		}
 
