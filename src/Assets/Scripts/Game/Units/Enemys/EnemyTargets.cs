@@ -58,8 +58,7 @@ namespace Calretro.Game.Units.Enemys
 			get 
 			{
 				Vector2 oPos = obstaclePosition;
-				bool b = (Physics2D.OverlapArea(oPos + obstacleZone.size * -0.5f, oPos + obstacleZone.size * 0.5f, LayersManager.LAYER_MASK_PLAYER)) != null;
-				return b;
+				return (Physics2D.OverlapArea(oPos + obstacleZone.size * -0.5f, oPos + obstacleZone.size * 0.5f, LayersManager.LAYER_MASK_PLAYER)) != null;
 			}
 		}
 		/// <summary>return true if see the guy in thru space</summary>

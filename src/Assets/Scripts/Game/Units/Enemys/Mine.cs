@@ -62,8 +62,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			if (isIdle)
 			{
-				Collider2D hit;
-				if (null != (hit = Physics2D.OverlapCircle(tme.position, rayObserv, LayersManager.LAYER_MASK_PLAYER)))
+				if (null != Physics2D.OverlapCircle(tme.position, rayObserv, LayersManager.LAYER_MASK_PLAYER))
 				{
 					isIdle = false;
 					StartCoroutine (Blink());
