@@ -11,11 +11,11 @@ namespace Calretro.Game.Units.Enemys
     public class Enemy : Unit.UnitBase
     {
         // does not fix flash, partcile werw flicker
-        public static readonly float SHADER_SELFILUM_ON = 1.0f;
+        public static readonly float SHADER_SELFILLUM_ON = 1.0f;
         public static readonly float SHADER_FLASHAMOUNT_ON = 0.33f;
         public static readonly Color SHADER_COLOR_ON = new Color(1.00f, 0.98f, 0.73f, 1.00f);
 
-        public static readonly float SHADER_SELFILUM_OFF = 0.0f;
+        public static readonly float SHADER_SELFILLUM_OFF = 0.0f;
         public static readonly float SHADER_FLASHAMOUNT_OFF = 0.0f;
         public static readonly Color SHADER_COLOR_OFF = new Color(1, 1, 1, 1);
         public static readonly string FX_BOX = "fx_box";
@@ -71,7 +71,7 @@ namespace Calretro.Game.Units.Enemys
                     int i = 0, count = hitMaterials.Length;
                     for (i = 0; i < count; i++)
                     {
-                        hitMaterials[i].SetFloat("_SelfIllum", value ? SHADER_SELFILUM_ON : SHADER_SELFILUM_OFF);
+                        hitMaterials[i].SetFloat("_SelfIllum", value ? SHADER_SELFILLUM_ON : SHADER_SELFILLUM_OFF);
                         hitMaterials[i].SetFloat("_FlashAmount", value ? SHADER_FLASHAMOUNT_ON : SHADER_FLASHAMOUNT_OFF);
                         hitMaterials[i].SetColor("_Color", value ? SHADER_COLOR_ON : SHADER_COLOR_OFF);
                     }
