@@ -144,7 +144,7 @@ public static class Scenes
     {
         new GameObject("PoolManager").AddComponent<PoolManager>().items = Equipment.Pool();
         new GameObject("Music").AddComponent<MusicStarter>();
-        new GameObject("Spadowa").AddComponent<Spadowa>();
+        new GameObject("ReloadLevel").AddComponent<ReloadLevel>();
         Hud();
         TouchControls();
         Ground("Ground", new Vector2(10f, -0.5f), new Vector2(40f, 1f));

@@ -32,14 +32,14 @@ namespace Calretro.Tests
         {
             FxLoaderView.LoadScene("level_1");
             Engine.Step();
-            var before = Find<Spadowa>();
+            var before = Find<ReloadLevel>();
 
             Host.Press(KeyCode.F5);
             Engine.Step();
 
             Assert.Equal("level_1", FxLoaderView.currentLevelName);
             Assert.True(before == null);
-            Assert.NotNull(Find<Spadowa>());
+            Assert.NotNull(Find<ReloadLevel>());
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace Calretro.Tests
             Engine.Step();
 
             Assert.Equal("level_1", FxLoaderView.currentLevelName);
-            Assert.NotNull(Find<Spadowa>());
+            Assert.NotNull(Find<ReloadLevel>());
         }
     }
 }

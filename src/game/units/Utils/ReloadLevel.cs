@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Spadowa : MonoBehaviour {
+public class ReloadLevel : MonoBehaviour {
     void Update()
     {
         if (Input.GetKeyDown(KeyCode.F5))
