@@ -88,7 +88,7 @@ namespace Calretro.Tests
             StartLevel();
             guy.OnResurrection(new Vector2(6f, 0.8f), new Guy.Data(), 0);
             Host.Run(0.2f);
-            guy.OnInstancKill(new HitMessage());
+            guy.OnInstantKill(new HitMessage());
             for (float t = 0f; t < guy.dieTime - 0.1f; t += Engine.frameTime)
             {
                 Engine.Step();

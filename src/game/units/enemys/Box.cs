@@ -243,7 +243,7 @@ namespace Calretro.Game.Units.Enemys
                 if (rigidBody != null)
                 {
                     Vector2 speed = rigidBody.velocity;
-                    speed += elevatorVelocity * Unit.UnitBase.FORCE_PROPORTIAL;
+                    speed += elevatorVelocity * Unit.UnitBase.FORCE_PROPORTIONAL;
                     rigidBody.velocity = speed;
                 }
             }

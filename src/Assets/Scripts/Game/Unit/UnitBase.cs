@@ -12,7 +12,7 @@ namespace Calretro.Game.Unit
     {
         public static readonly float MAX_SPEED = 18.0f;
 
-        public static readonly float FORCE_PROPORTIAL = 50.2f;
+        public static readonly float FORCE_PROPORTIONAL = 50.2f;
         protected static readonly float BODY_SPEED_PROPORTION = 0.01992032f;
 
         public enum SideDirect { left = -1, right = 1 }
@@ -105,7 +105,7 @@ namespace Calretro.Game.Unit
 
         #region Interface Methods
         public virtual void OnHit(HitMessage hitMsg) { }
-        public virtual void OnInstancKill(HitMessage hitMsg) { }
+        public virtual void OnInstantKill(HitMessage hitMsg) { }
         public virtual void OnResurrection() { gameObject.SetActive(true); enabledAllCollisions = true; IsActive = true; }
         public virtual void OnTeleported() { }
         #endregion
@@ -120,7 +120,7 @@ namespace Calretro.Game.Unit
         public virtual void DestroyMe() { IsActive = false; enabledAllCollisions = false; gameObject.SetActive(false); }
         #endregion
 
-        private void CheckThrowSite(Transform t, HitDie hit)
+        private void CheckThrowSide(Transform t, HitDie hit)
         {
             if (hit.msg == null)
                 return;
@@ -217,7 +217,7 @@ namespace Calretro.Game.Unit
 
             if (groundBox != null)
             {
-                reZero = (Vector2)(groundBox.transform.rotation * (currentVelocity));
+                reZero = groundBox.transform.rotation * (currentVelocity);
             }
             else
             if (groundEdge != null)
@@ -284,13 +284,13 @@ namespace Calretro.Game.Unit
             return value * BODY_SPEED_PROPORTION;
         }
 
-        public static Vector2 ConvertTransformToVelosity(Vector2 move)
+        public static Vector2 ConvertTransformToVelocity(Vector2 move)
         {
-            return move * FORCE_PROPORTIAL;
+            return move * FORCE_PROPORTIONAL;
         }
         public static float ConvertTransformOffsetToVelocity(float value)
         {
-            return value * FORCE_PROPORTIAL;
+            return value * FORCE_PROPORTIONAL;
         }
 
         protected IEnumerator ShowDie(HitDie hit)
@@ -299,7 +299,7 @@ namespace Calretro.Game.Unit
             if (currentDie != null)
             {
                 // check sites hit and throw
-                CheckThrowSite(currentDie.transform, hit);
+                CheckThrowSide(currentDie.transform, hit);
             }
 
             yield return new WaitForSeconds(hit.time);
@@ -309,11 +309,11 @@ namespace Calretro.Game.Unit
 
         protected void ShowDieInstant(HitDie hit)
         {
-            GameObject currentDie = Instantiate(hit.exploObject, hit.position, hit.rotation) as GameObject;
+            GameObject currentDie = Instantiate(hit.exploObject, hit.position, hit.rotation);
             if (currentDie != null)
             {
                 // check sites hit and throw
-                CheckThrowSite(currentDie.transform, hit);
+                CheckThrowSide(currentDie.transform, hit);
                 Destroy(currentDie, hit.time);
             }
         }

@@ -181,7 +181,7 @@ namespace Calretro.Game.ZoneLimit {
 		public Vector2 Clamp( Vector2 move ) {
 			
 			if ( camLockZone != null ) {
-				camLockZone.velocity = UnitBase.ConvertTransformToVelosity( move );
+				camLockZone.velocity = UnitBase.ConvertTransformToVelocity( move );
 				Vector2 pos = camLockZone.position;
 				Vector2 res = pos - lastMoveOffset;
 				lastMoveOffset = pos;

@@ -37,7 +37,7 @@ namespace Calretro.Game.Units.Enemys
 			{
 				if(instantKill)
 				{
-					collision.GetComponent<Calretro.Game.Unit.UnitBase>().OnInstancKill(
+					collision.GetComponent<Calretro.Game.Unit.UnitBase>().OnInstantKill(
 						new HitMessage((collision.transform.position - tme.position).normalized * 0.5f, transform.position, power, this.gameObject, force, hitType));	
 				}
 				else

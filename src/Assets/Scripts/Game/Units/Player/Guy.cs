@@ -302,7 +302,7 @@ namespace Calretro.Game.Units.Player {
             StartCoroutine(Die());
         }
 
-        public override void OnInstancKill(HitMessage hitMsg) {
+        public override void OnInstantKill(HitMessage hitMsg) {
             if(!isDie)
                 StartCoroutine(Die());
         }
