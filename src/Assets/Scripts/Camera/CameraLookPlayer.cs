@@ -187,7 +187,7 @@ namespace Calretro.Game.Camera
 			backupZPosition = tform.position;
 			backupZPosition.x = backupZPosition.y = 0;
 			
-			zone.SetCammeraLook(this);
+			zone.SetCameraLook(this);
 		}
 		
 		public void FixedUpdate()

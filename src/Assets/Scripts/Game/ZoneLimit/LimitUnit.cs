@@ -40,7 +40,7 @@ namespace Calretro.Game.ZoneLimit {
 		
 		
 		
-		public Vector2 positinCameraLockZone {
+		public Vector2 positionCameraLockZone {
 			get {
 				if ( camLockZone != null ) {
 					return camLockZone.position;
@@ -124,7 +124,7 @@ namespace Calretro.Game.ZoneLimit {
 		public void OnResetUnitLock() {
 			if ( camLockZoneTm != null ) {
 				camLockZoneTm.localPosition = transform.FindChild("1").localPosition + (Vector3)clampObiectFirstPosition;
-				ClamOnLine( camLockZoneTm.position );
+				ClampOnLine( camLockZoneTm.position );
 			}
 		}
 		
@@ -139,7 +139,7 @@ namespace Calretro.Game.ZoneLimit {
 			List<Vector2> ps = pointsLocal;
 			
 			if ( ps.Count > 3 ) {
-				CreateBoxsColliders( ps.ToArray() );
+				CreateBoxColliders( ps.ToArray() );
 				
 				GameObject centerCollider = new GameObject( "camera [zone limit] move" );
 				centerCollider.transform.parent = transform;
@@ -189,17 +189,16 @@ namespace Calretro.Game.ZoneLimit {
 			}
 			else if ( camLockZoneTm != null ) {
 				Vector2 pos = camLockZoneTm.position;
-				Vector2 clampLine = ClamOnLine( pos + move );
+				Vector2 clampLine = ClampOnLine( pos + move );
 				lastMoveOffset = pos;
-				Vector2 res = clampLine - pos;
-				return res;
+				return clampLine - pos;
 			}
 			
 			return move;
 			
 		}
 		
-		private Vector2 ClamOnLine( Vector2 nextPosition ) {
+		private Vector2 ClampOnLine( Vector2 nextPosition ) {
 			if ( this.lineZonePoints == null ) {
 				return Vector2.zero;
 			}
@@ -216,7 +215,7 @@ namespace Calretro.Game.ZoneLimit {
 			return pos;
 		}
 		
-		private void CreateBoxsColliders( Vector2[] ps ) {
+		private void CreateBoxColliders( Vector2[] ps ) {
 			
 			int nextI = 1;
 			

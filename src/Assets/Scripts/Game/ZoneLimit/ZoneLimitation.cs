@@ -43,7 +43,7 @@ namespace Calretro.Game.ZoneLimit {
 			
 			currentLimitUnit = res;
 			
-			res.positinCameraLockZone = position;
+			res.positionCameraLockZone = position;
 
 			PutCameraToUnitZone();
 		}
@@ -57,7 +57,7 @@ namespace Calretro.Game.ZoneLimit {
 			SetLimitUnitToCameraMove();
 		}
 		
-		public void SetCammeraLook( CameraLookPlayer clp ) {
+		public void SetCameraLook( CameraLookPlayer clp ) {
 			camLook = clp;
 		}
 		
@@ -82,7 +82,7 @@ namespace Calretro.Game.ZoneLimit {
 		
 		public void PutCameraToUnitZone() {
 			Vector3 cameraPos = camLook.transform.position;
-			Vector2 currPos = currentLimitUnit.positinCameraLockZone;
+			Vector2 currPos = currentLimitUnit.positionCameraLockZone;
 			camLook.transform.position = new Vector3( currPos.x, currPos.y, cameraPos.z );
 		}
 		
