@@ -43,7 +43,7 @@ namespace Calretro.Game.Ground
         {
             Mesh mesh;
             MeshFilter meshFilter;
-            int iCountBuilded = 0;
+            int iCountBuilt = 0;
 
             foreach (Transform t in transform)
             {
@@ -59,7 +59,7 @@ namespace Calretro.Game.Ground
                 {
                     meshRenderer = t.gameObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
                 }
-                meshRenderer.material = mat as Material;
+                meshRenderer.material = mat;
 
                 mesh = new Mesh();
                 mesh.Clear();
@@ -115,7 +115,7 @@ namespace Calretro.Game.Ground
 
                 meshFilter.mesh = mesh;
 
-                iCountBuilded++;
+                iCountBuilt++;
             }
         }
 
