@@ -176,7 +176,7 @@ namespace Calretro.Game.Inputs {
 
         public string ToXML(PropertyControl.ControlType t)
         {
-            string input1 = Type.Value == KeyType.gunThrow ? "throw" : Type.Value.ToString();
+            string typeName = Type.Value == KeyType.gunThrow ? "throw" : Type.Value.ToString();
             bool joyType = t == PropertyControl.ControlType.joy;
             string joykey = string.Empty;
             if (joyType)
@@ -188,7 +188,7 @@ namespace Calretro.Game.Inputs {
                 joykey = string.Format("keyValue=\"{0}\"", KeyValue.Value.ToString());
             }
 
-            return string.Format("      <key type=\"{0}\" {1} />\n", input1, joykey);
+            return string.Format("      <key type=\"{0}\" {1} />\n", typeName, joykey);
         }
 
         public static implicit operator bool(PropertyKey key)

@@ -129,9 +129,7 @@ namespace Calretro.Game
                 int pointA1OnWhichSide = Utils.PointOnWhichSideOfLineSegment(pointA1, pointA2, closestPointLine1);
                 int pointB1OnWhichSide = Utils.PointOnWhichSideOfLineSegment(pointB1, pointB2, closestPointLine2);
 
-                bool linesAreCrossing = pointA1OnWhichSide == 0 && pointB1OnWhichSide == 0;
-
-                return linesAreCrossing;
+                return pointA1OnWhichSide == 0 && pointB1OnWhichSide == 0;
             }
 
             return false;
@@ -171,20 +169,20 @@ namespace Calretro.Game
             float x = dir.x;
             float y = dir.y;
 
-            float tan = Mathf.CeilToInt ( Mathf.Clamp(Mathf.Abs(x) / 30.0f, 1, 3) );
-            tan = Mathf.Abs( tan );
-            float velY = (y / tan) + 0.5f * tan * Physics.gravity.magnitude * gravityScale;
-            float cos = x / tan;
-            Vector2 verticalAxis = new Vector2(x, 0).normalized;
-            verticalAxis *= (cos);
-            verticalAxis.y = velY;
+            float time = Mathf.CeilToInt ( Mathf.Clamp(Mathf.Abs(x) / 30.0f, 1, 3) );
+            time = Mathf.Abs( time );
+            float velY = (y / time) + 0.5f * time * Physics.gravity.magnitude * gravityScale;
+            float velX = x / time;
+            Vector2 velocity = new Vector2(x, 0).normalized;
+            velocity *= (velX);
+            velocity.y = velY;
 
             if (x < 0)
             {
-                verticalAxis.x = -verticalAxis.x;
+                velocity.x = -velocity.x;
             }
 
-            return verticalAxis;
+            return velocity;
         }
 
         public static float RandomRange(float from, float to)
@@ -198,7 +196,7 @@ namespace Calretro.Game
 
         public static int RandomRange(int from, int to)
         {
-            return (int)Mathf.RoundToInt(RandomRange((float)from, (float)to));
+            return Mathf.RoundToInt(RandomRange((float)from, (float)to));
         }
 
         private static void FirstSeed()
@@ -243,8 +241,7 @@ namespace Calretro.Game
         {
             get
             {
-                var path = "jar:file://" + Application.dataPath + "!/assets";
-                return path;
+                return "jar:file://" + Application.dataPath + "!/assets";
             }
         }
 
