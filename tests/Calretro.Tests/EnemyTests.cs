@@ -160,7 +160,7 @@ namespace Calretro.Tests
             return enemy.transform.Find("sprite").GetComponent<SpriteRenderer>().material.GetFloat("_FlashAmount");
         }
 
-        #region Hits and death (job 25)
+        #region Hits and death
 
         [Fact]
         public void HitsLowerItsHealthItFlashesAndAtZeroItDiesWithItsEffect()
@@ -271,7 +271,7 @@ namespace Calretro.Tests
 
         #endregion
 
-        #region Walkers and the rocketman (job 26)
+        #region Walkers and the rocketman
 
         /// <summary>A marker at the end of a platform that walkers take for an obstacle.</summary>
         private static void WalkDriver(Vector2 position)
@@ -401,7 +401,7 @@ namespace Calretro.Tests
 
         #endregion
 
-        #region Hazards (job 28)
+        #region Hazards
 
         [Fact]
         public void SpikesKillThePlayerWhoWalksIntoThemAndTakeNoHits()

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Calretro.Tests
 {
-    /// <summary>The pause of a level (job 34) and its camera (job 35), on the objects that the level's scene holds.</summary>
+    /// <summary>The pause of a level and its camera, on the objects that the level's scene holds.</summary>
     public class PauseCameraTests : GameTest
     {
         private Guy guy;

@@ -193,7 +193,7 @@ namespace Calretro.Tests
             return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name && g.activeInHierarchy).ToArray();
         }
 
-        #region job 27: shooters
+        #region Shooters
 
         [Fact]
         public void AShooterSeesTheGuyAndShootsHimWithItsSound()
@@ -340,7 +340,7 @@ namespace Calretro.Tests
         }
         #endregion
 
-        #region job 29: bullets
+        #region Bullets
 
         /// <summary>A crate that keeps the last hit it took.</summary>
         private class Target : Box
@@ -460,7 +460,7 @@ namespace Calretro.Tests
 
         #endregion
 
-        #region job 30: crates
+        #region Crates
 
         [Fact]
         public void ACrateBreaksUnderHitsAndTheCrateOnItFallsToTheGround()
@@ -540,7 +540,7 @@ namespace Calretro.Tests
 
         #endregion
 
-        #region job 31: wrap-around passages
+        #region Wrap-around passages
 
         [Fact]
         public void WhatLeavesOneSideOfAPassageComesOutOfTheOther()
