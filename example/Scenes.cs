@@ -128,7 +128,7 @@ public static class Scenes
             foreach (string input in i == 1 ? joy : key)
             {
                 Button button = AddButton(canvas, input, null);
-                UIInputBase ui = i == 1 ? (UIInputBase)button.gameObject.AddComponent<UIManagerInputJoy>() : button.gameObject.AddComponent<UIManagerInputKey>();
+                UIInputBase ui = i == 1 ? button.gameObject.AddComponent<UIManagerInputJoy>() : button.gameObject.AddComponent<UIManagerInputKey>();
                 button.onClick.AddListener(ui.StartInputKey);
                 new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
                 var insert = new GameObject("insert");

@@ -169,7 +169,7 @@ namespace UnityEngine.EventSystems
             List<T> handlers = new List<T>();
             foreach (T handler in target.GetComponents<T>())
             {
-                Behaviour behaviour = (object)handler as Behaviour;
+                Behaviour behaviour = handler as Behaviour;
                 if ((object)behaviour == null || behaviour.isActiveAndEnabled)
                     handlers.Add(handler);
             }
