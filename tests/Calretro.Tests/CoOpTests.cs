@@ -113,7 +113,7 @@ namespace Calretro.Tests
             Assert.Equal(2, Party.Length);
             Assert.Equal(3, MapManager.instance.currentCollectedCoins);
             Assert.Equal("3", Host.Text("GUI/UI_Cash/_count"));
-            Assert.Equal(3, ContainerMulitPlayer.instance.container);
+            Assert.Equal(3, ContainerMultiPlayer.instance.container);
             Assert.Null(MapManager.instance.GetLevel("coop_1"));
         }
 

@@ -71,7 +71,7 @@ namespace Calretro.Tests
 
             Host.Run(4f);
             Assert.Equal("menu_multiplayer_stage", Application.loadedLevelName);
-            Assert.NotNull(ContainerMulitPlayer.instance);
+            Assert.NotNull(ContainerMultiPlayer.instance);
         }
 
         [Fact]
@@ -116,9 +116,9 @@ namespace Calretro.Tests
             Engine.Release(KeyCode.G);
             Host.Run(2.7f);
             Assert.True(Find<Countdown>().isActive);
-            Assert.Null(Find<ContainerMulitPlayer>());
+            Assert.Null(Find<ContainerMultiPlayer>());
             Host.Run(0.5f);
-            Assert.Single(Object.FindObjectsOfType<ContainerMulitPlayer>());
+            Assert.Single(Object.FindObjectsOfType<ContainerMultiPlayer>());
         }
 
         #endregion
@@ -158,7 +158,7 @@ namespace Calretro.Tests
         {
             Engine.Build(Scenes.Boot);
             FxLoaderView.LoadScene("menu_multiplayer_stage");
-            new GameObject("container").AddComponent<ContainerMulitPlayer>();
+            new GameObject("container").AddComponent<ContainerMultiPlayer>();
             Engine.Step(2);
             var stage = new GameObject("race_1").AddComponent<UIModeStage>();
             stage.levelName = "versus_1";
@@ -261,7 +261,7 @@ namespace Calretro.Tests
             saved.GetLevel("versus_2").AddPlayerWinners(2, 3);
             Points.Save(saved);
             Engine.Build(Scenes.Boot);
-            new GameObject("container").AddComponent<ContainerMulitPlayer>();
+            new GameObject("container").AddComponent<ContainerMultiPlayer>();
             FxLoaderView.LoadScene("menu_multiplayer_stage");
             Engine.Step(2);
 

@@ -10,7 +10,7 @@ namespace Calretro.Game.Units.Teleports {
 
 		protected override IEnumerator<bool> StExitAndLoadNextLevel() {
 			TeleBtwQuietCoOpStarter.OnDestroyStarter();
-			Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>
+			Singleton.SingleDontDestroy<ContainerMulti.ContainerMultiPlayer>
 				.instance.SetMultiLevel(nextSceneName);
 			Fx.FxLoaderView.LoadScene(nextSceneName);
 			while (true) { yield return true; }

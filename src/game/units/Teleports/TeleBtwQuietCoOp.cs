@@ -6,9 +6,9 @@ namespace Calretro.Game.Units.Teleports {
 		protected override IEnumerator<bool> StExit() {
 			fade.SetBool("Guy_Completed", false);
 			Singleton.SingleDontDestroy<Music.MusicManager>.instance.OnCurrentMusicEnd();
-			Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>
+			Singleton.SingleDontDestroy<ContainerMulti.ContainerMultiPlayer>
 				.instance.SetMultiLevel(nextSceneName);
-			Game.Singleton.SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.container = 
+			Game.Singleton.SingleDontDestroy<ContainerMulti.ContainerMultiPlayer>.instance.container = 
 				((Gui.CoOp.GameUI.UIPlayersManager)Game.Singleton.SingleTemp<Game.Gui.GUIManager>.instance).cashCount;
 			do { yield return true; } while (!isFadeOut);
 			TeleBtwQuietCoOpStarter.OnDestroyStarter();

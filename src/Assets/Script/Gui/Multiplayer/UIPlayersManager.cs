@@ -135,7 +135,7 @@ namespace Calretro.Game.Gui.Multiplayer
         private void MakeMultiContainer ()
         {
             GameObject go = new GameObject ("container");
-            go.AddComponent<ContainerMulitPlayer>().Add (players);
+            go.AddComponent<ContainerMultiPlayer>().Add (players);
         }
 
         #endregion

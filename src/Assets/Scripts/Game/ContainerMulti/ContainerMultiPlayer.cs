@@ -28,7 +28,7 @@ namespace Calretro.Game.ContainerMulti {
 	}
 
 	
-	public class ContainerMulitPlayer : SingleDontDestroy<ContainerMulitPlayer> {
+	public class ContainerMultiPlayer : SingleDontDestroy<ContainerMultiPlayer> {
 		
 		private string multiLevelName;
 		private bool lockWasLoaded;

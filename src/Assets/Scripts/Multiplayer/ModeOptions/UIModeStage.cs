@@ -14,7 +14,7 @@ namespace Calretro.Game.Gui.Multiplayer.ModeOptions
 
         public void OnButtonStage()
         {
-            SingleDontDestroy<ContainerMulitPlayer>.instance.SetMultiLevel(this.levelName);
+            SingleDontDestroy<ContainerMultiPlayer>.instance.SetMultiLevel(this.levelName);
             SingleTemp<PointsOnLevel>.instance.OnShowStatisticOnLevel(this.levelName);
             SingleTemp<UIModeOptions>.instance.OnShowMatch(this.type);
         }

@@ -207,7 +207,7 @@ namespace Calretro.Game.Gui.Multiplayer.ModeOptions
             {
                 if (fade.GetCurrentAnimatorStateInfo(0).IsName("fade_in_menu_on"))
                 {
-                    Calretro.Game.Fx.FxLoaderView.LoadScene(Calretro.Game.Singleton.SingleDontDestroy<ContainerMulitPlayer>.instance.GetMultiLevelName());
+                    Calretro.Game.Fx.FxLoaderView.LoadScene(Calretro.Game.Singleton.SingleDontDestroy<ContainerMultiPlayer>.instance.GetMultiLevelName());
                     break;
                 }
 

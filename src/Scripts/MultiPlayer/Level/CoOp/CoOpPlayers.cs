@@ -73,7 +73,7 @@ namespace Calretro.Game.Gui.CoOp
         {
             GameObject container = new GameObject("container");
             string levelName = (string)this.state.GetStorageAndClean("level name");
-            var cmp = container.AddComponent<ContainerMulitPlayer>();
+            var cmp = container.AddComponent<ContainerMultiPlayer>();
             cmp.Add(this.players, levelName);
             cmp.SetMultiLevel(levelName);
         }

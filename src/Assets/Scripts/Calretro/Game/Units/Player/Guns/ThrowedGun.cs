@@ -107,7 +107,7 @@ namespace Calretro.Game.Units.Player.Guns
 					break;
 				}
 				
-					if(SingleDontDestroy<ContainerMulitPlayer>.instance != null && SingleTemp <Respawn.Respawn>.instance != null && !SingleTemp<Respawn.Respawn>.instance.isCoOp)
+					if(SingleDontDestroy<ContainerMultiPlayer>.instance != null && SingleTemp <Respawn.Respawn>.instance != null && !SingleTemp<Respawn.Respawn>.instance.isCoOp)
 				{
 					if(Time.time > currentDisappearTime)
 					{
