@@ -126,7 +126,7 @@ namespace Calretro.Tests
             Assert.Equal(2, level.coins);
             Assert.Equal("laser", level.weapon.name);
             Assert.Equal(new[] { "p1", "p2" }, level.blueprint.names);
-            Assert.Equal(7, ShopManager.instance.allCollectedCoints);
+            Assert.Equal(7, ShopManager.instance.allCollectedCoins);
         }
 
         /// <summary>A level tile of the level select, as the menu holds it: its marks hidden until the save shows them.</summary>

@@ -47,12 +47,12 @@ namespace Calretro.Game.Blueprint
 				gameObject.SetActive(false);
 				if(catchEffect)
 				{
-					PoolManager.Instance.StartCoroutine(ShowCatchEfekt());
+					PoolManager.Instance.StartCoroutine(ShowCatchEffect());
 				}
 			}
 		}
 
-		private IEnumerator ShowCatchEfekt()
+		private IEnumerator ShowCatchEffect()
 		{
 			var go = PoolManager.Instance.Pull(catchEffect, tme.position, Quaternion.identity);
 			yield return new WaitForSeconds(effectTime);

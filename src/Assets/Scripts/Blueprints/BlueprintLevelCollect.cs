@@ -8,10 +8,10 @@ namespace Calretro.Game.Blueprint
 {
 	public class BlueprintLevelCollect : MonoBehaviour
 	{
-		public void OnActiveBlueprintPart(Calretro.Game.SaveDatas.Map.Xml.Blueprint blueprits)
+		public void OnActiveBlueprintPart(Calretro.Game.SaveDatas.Map.Xml.Blueprint blueprint)
 		{
 			var count = 0;
-			foreach(string n in blueprits.names)
+			foreach(string n in blueprint.names)
 			{
 				var tform = transform.FindChild(n);
 				if(tform != null)

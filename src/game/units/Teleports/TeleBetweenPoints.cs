@@ -32,7 +32,7 @@ namespace Calretro.Game.Units.Teleports {
 
 		public bool IsCanTeleporting { get { return fade.GetCurrentAnimatorStateInfo(0).IsName("Fade_skip_wait"); } }
 		private UnityEngine.Vector2 TriggerPosition { get { return (UnityEngine.Vector2)transform.position + trigger.position; } }
-		protected bool IsGuyInTelepo {
+		protected bool IsGuyInTeleport {
 			get {
 				var c = UnityEngine.Physics2D.OverlapArea(
 					triggerLeftTop, triggerRightBottom, LayersManager.LAYER_MASK_PLAYER
@@ -86,7 +86,7 @@ namespace Calretro.Game.Units.Teleports {
 		protected System.Collections.Generic
 			.IEnumerator<bool> StateIdle() {
 			while (true) {
-				if (IsGuyInTelepo) {
+				if (IsGuyInTeleport) {
 					state.SetState(StGuyIntoTeleport);
 					break;
 				}
@@ -118,7 +118,7 @@ namespace Calretro.Game.Units.Teleports {
 			guy.gameObject.SetActive(true);
 			guy.Direction = UnityEngine.Vector3.right * (int)guyDirectAfter;
 			guy = null;
-			if (!checkPoint) { TeleportCheckpoint.MoveToCameraPositon(cameraTeleportPosition, moveLimitZoneName, null); }
+			if (!checkPoint) { TeleportCheckpoint.MoveToCameraPosition(cameraTeleportPosition, moveLimitZoneName, null); }
 			yield return true;
 			fade.SetBool("Guy_Into_Teleport", false);
 			state.SetState(StateTeleported);

@@ -79,7 +79,7 @@ namespace Calretro.Game.Units.Teleports
             return teleport;
         }
 
-        public static void MoveToCameraPositon(Vector2 cameraToPosition, string moveLimitZone, LinkedList<BgMove.Datas> allBgMove)
+        public static void MoveToCameraPosition(Vector2 cameraToPosition, string moveLimitZone, LinkedList<BgMove.Datas> allBgMove)
         {
             var cameraGo = GameObject.FindWithTag("MainCamera");
 
@@ -132,7 +132,7 @@ namespace Calretro.Game.Units.Teleports
 
         public void TeleportCamera()
         {
-            MoveToCameraPositon(cameraToPosition, moveLimitZone, allBgMove);
+            MoveToCameraPosition(cameraToPosition, moveLimitZone, allBgMove);
         }
 
         void RestoreCurrentCollectedMap()

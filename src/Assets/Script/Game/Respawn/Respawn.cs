@@ -33,9 +33,9 @@ namespace Calretro.Game.Respawn
 			if (otherPoint != null && Vector2.Distance(point,(Vector3) otherPoint) < .6f)
 				return null;
 			
-			var onPalyer = Physics2D.OverlapCircle(point, 2.5f, LayersManager.LAYER_MASK_PLAYER);
+			var onPlayer = Physics2D.OverlapCircle(point, 2.5f, LayersManager.LAYER_MASK_PLAYER);
 			
-			if (onPalyer != null && guy != null && guy != onPalyer.gameObject)
+			if (onPlayer != null && guy != null && guy != onPlayer.gameObject)
 				return null;
 			
 			otherPoint = lastPoint;
@@ -43,7 +43,7 @@ namespace Calretro.Game.Respawn
 			return new RespawnPoint(point, dir);
 		}
 		
-		public SpriteRenderer GetVeiwPoint(Vector3 position, int number)
+		public SpriteRenderer GetViewPoint(Vector3 position, int number)
 		{
 			foreach (var p in points)
 			{
@@ -59,7 +59,7 @@ namespace Calretro.Game.Respawn
 		private void FindPoints()
 		{
 			var trans = new System.Collections.Generic.List<Transform>();
-			var diredctionsTrans = new System.Collections.Generic.List<Vector2>();
+			var directionsTrans = new System.Collections.Generic.List<Vector2>();
 			
 			for (int i = 0, count = transform.childCount; i < count; i++)
 			{
@@ -68,12 +68,12 @@ namespace Calretro.Game.Respawn
 				if (int.TryParse(child.name, out number))
 				{
 					trans.Add(child);
-					diredctionsTrans.Add(Vector2.right * (number < 0f ? -1f : 1f) );
+					directionsTrans.Add(Vector2.right * (number < 0f ? -1f : 1f) );
 				}
 			}
 			
 			points = trans.ToArray();
-			directions = diredctionsTrans.ToArray();
+			directions = directionsTrans.ToArray();
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Calretro.Game.SaveDatas
 		static readonly string K2 = "ENCRYPTION_KEY_PLACEHOLDER";
 		
 		bool isViewFile;
-		XmlSerializer xmlDocument;
+		XmlSerializer xmlSerializer;
 		string dataLocation;
 		
 		T _document;
@@ -37,7 +37,7 @@ namespace Calretro.Game.SaveDatas
 		
 		public SaveCode(string dataLocation, bool isViewFile = false)
 		{
-			xmlDocument = new XmlSerializer(typeof(T));
+			xmlSerializer = new XmlSerializer(typeof(T));
 			
 			this.dataLocation = Utils.streamAssets + dataLocation;
 			this.isViewFile = isViewFile;
@@ -52,7 +52,7 @@ namespace Calretro.Game.SaveDatas
 			{
 				var stream = new MemoryStream(Utils.GetBytesArray(data));
 				stream.Flush();
-				_document = xmlDocument.Deserialize(stream) as T;
+				_document = xmlSerializer.Deserialize(stream) as T;
 				stream.Close();
 			}
 			
@@ -62,7 +62,7 @@ namespace Calretro.Game.SaveDatas
 		public void Save()
 		{
 			var stream = new MemoryStream();
-			xmlDocument.Serialize(stream, _document);
+			xmlSerializer.Serialize(stream, _document);
 			stream.Flush();
 			stream.Close();
 			
@@ -76,7 +76,7 @@ namespace Calretro.Game.SaveDatas
 			
 			using (var memory = new MemoryStream())
 			{
-				using (var cryptoStream = new CryptoStream(memory, GetEncriptor().CreateDecryptor(), CryptoStreamMode.Write))
+				using (var cryptoStream = new CryptoStream(memory, GetEncryptor().CreateDecryptor(), CryptoStreamMode.Write))
 				{
 					cryptoStream.Write(cryptedBytes, 0, cryptedBytes.Length);
 					cryptoStream.FlushFinalBlock();
@@ -101,7 +101,7 @@ namespace Calretro.Game.SaveDatas
 			
 			using (MemoryStream memory = new MemoryStream())
 			{
-				using (CryptoStream cryptoStream = new CryptoStream(memory, GetEncriptor().CreateEncryptor(), CryptoStreamMode.Write))
+				using (CryptoStream cryptoStream = new CryptoStream(memory, GetEncryptor().CreateEncryptor(), CryptoStreamMode.Write))
 				{
 					cryptoStream.Write(decryptData, 0, decryptData.Length);
 					cryptoStream.FlushFinalBlock();
@@ -116,19 +116,19 @@ namespace Calretro.Game.SaveDatas
 			return result;
 		}
 		
-		Rijndael GetEncriptor()
+		Rijndael GetEncryptor()
 		{
 			Rfc2898DeriveBytes keyGenerator = new Rfc2898DeriveBytes(K2, Encoding.Unicode.GetBytes(K2), 2);
-			Rijndael encriptor = Rijndael.Create();
+			Rijndael encryptor = Rijndael.Create();
 			
-			encriptor.Mode = CipherMode.CBC;
-			encriptor.Padding = PaddingMode.ISO10126;
-			encriptor.BlockSize = 256;
-			encriptor.KeySize = 256;
-			encriptor.Key = keyGenerator.GetBytes(32);
-			encriptor.IV = keyGenerator.GetBytes(32);
+			encryptor.Mode = CipherMode.CBC;
+			encryptor.Padding = PaddingMode.ISO10126;
+			encryptor.BlockSize = 256;
+			encryptor.KeySize = 256;
+			encryptor.Key = keyGenerator.GetBytes(32);
+			encryptor.IV = keyGenerator.GetBytes(32);
 			
-			return encriptor;
+			return encryptor;
 		}
 		
 		void PrintLog(byte[] result)

@@ -64,8 +64,8 @@ namespace Calretro.Game.ContainerMulti {
 			return multiLevelName;
 		}
 		
-		public void Add( LinkedList<UIPlayerChoose> playersChoosen ) {
-			foreach ( UIPlayerChoose item in playersChoosen ) {
+		public void Add( LinkedList<UIPlayerChoose> playersChosen ) {
+			foreach ( UIPlayerChoose item in playersChosen ) {
 				if ( item.isActive && item.isDone ) {
 					players.AddLast( item.container );
 				}

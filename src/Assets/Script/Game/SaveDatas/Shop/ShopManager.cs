@@ -9,14 +9,14 @@ namespace Calretro.Game.SaveDatas.Shop
 	{
 		public bool viewLogInStart;
 		
-		private static readonly string DATA_MAP = "/Data/shop.xml";
+		private static readonly string DATA_SHOP = "/Data/shop.xml";
 		private SaveCode<Xml.Shop> shop;
 		
 		public List<Gun> allGuns { get { return shop.document.weapons.guns; } }
 		
 		public LinkedList<int> activeWeapons { get { return shop.document.weapons.actives; } }
 		
-		public int allCollectedCoints { get { return shop.document.allCoins; } }
+		public int allCollectedCoins { get { return shop.document.allCoins; } }
 		
 		public void OnAddedCoins(int val) { shop.document.allCoins += val; }
 		
@@ -27,7 +27,7 @@ namespace Calretro.Game.SaveDatas.Shop
 		
 		public void Start()
 		{
-			shop = new SaveCode<Xml.Shop>(DATA_MAP, viewLogInStart);
+			shop = new SaveCode<Xml.Shop>(DATA_SHOP, viewLogInStart);
 			if (!shop.Load())
 			{
 				MakeDefaultData();

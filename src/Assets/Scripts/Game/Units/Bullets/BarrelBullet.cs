@@ -29,11 +29,11 @@ namespace Calretro.Game.Units.Bullets
 		public void OnDrawGizmos(){
 			CircleCollider2D circleCollider = GetComponent<Collider2D>() as CircleCollider2D;
 			if(circleCollider != null){
-				float _raius = circleCollider.radius * 1.5f;
+				float _radius = circleCollider.radius * 1.5f;
 				Vector2 _point = circleCollider.offset + (Vector2)transform.position;
 
 				Gizmos.color = Color.green;
-				Gizmos.DrawWireSphere(_point, _raius);
+				Gizmos.DrawWireSphere(_point, _radius);
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace Calretro.Game.SaveDatas.Shop.Xml
 				int gId = 0;
 				foreach(var g in guns)
 				{
-					gId = GunIndedByName(g.name);
+					gId = GunIndexByName(g.name);
 					if (gId > 0)
 						i.AddLast(gId);
 					else
@@ -58,7 +58,7 @@ namespace Calretro.Game.SaveDatas.Shop.Xml
 			}
 		}
 		
-		public static int GunIndedByName(string name)
+		public static int GunIndexByName(string name)
 		{
 			if (name == null || name.Length < 1)
 				return 0;

@@ -120,7 +120,7 @@ namespace Calretro.Game.Units.Player.Guns
 			}
 
 			if (excludeGun != null) {
-				int gunIndex = SaveDatas.Shop.Xml.Weapons.GunIndedByName (excludeGun.name);
+				int gunIndex = SaveDatas.Shop.Xml.Weapons.GunIndexByName (excludeGun.name);
 				
 				if (gunIndex > 0 && activeGuns.Count > 2) {
 					activeGuns.Remove (gunIndex);
@@ -128,7 +128,7 @@ namespace Calretro.Game.Units.Player.Guns
 			}
 			
 			if (CurrentGun != null) {
-				int gunIndex = SaveDatas.Shop.Xml.Weapons.GunIndedByName (CurrentGun.name);
+				int gunIndex = SaveDatas.Shop.Xml.Weapons.GunIndexByName (CurrentGun.name);
 				
 				if (gunIndex > 0) {
 					activeGuns.Remove (gunIndex);
