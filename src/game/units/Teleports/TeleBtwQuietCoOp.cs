@@ -13,8 +13,7 @@ namespace Calretro.Game.Units.Teleports {
 			do { yield return true; } while (!isFadeOut);
 			TeleBtwQuietCoOpStarter.OnDestroyStarter();
 			var saveStart = new GameObject("SAVE START BTW COOP");
-			var tbqcs = saveStart.AddComponent<TeleBtwQuietCoOpStarter>();
-			tbqcs.SaveStart(nextSceneName);
+			saveStart.AddComponent<TeleBtwQuietCoOpStarter>().SaveStart(nextSceneName);
 			var time = 2f + Time.time;
 			do { yield return true; } while (Time.time < time);
 			state.SetState(StExitAndLoadNextLevel);

@@ -99,7 +99,7 @@ namespace Calretro.Game.ContainerMulti {
 				}
 				while ( resPos == null );
 				
-				GameObject playerInstance = Instantiate( SingleTemp<Respawn.Respawn>.instance.multiPlayers[item.instanceID], resPos.position, Quaternion.identity ) as GameObject;
+				GameObject playerInstance = Instantiate( SingleTemp<Respawn.Respawn>.instance.multiPlayers[item.instanceID], resPos.position, Quaternion.identity );
 				Guy guy = playerInstance.GetComponent<Guy>();
 				guy.mgMultiContainer = item;
 				guy.Direction = resPos.direction;

@@ -76,8 +76,7 @@ namespace Calretro.Game.Units.Boxs
         }
         public void OnTriggerEnter2D(Collider2D other)
         {
-            var tag = other.tag;
-            if (tag == "Player" && guyOpen == null)
+            if (other.tag == "Player" && guyOpen == null)
             {
                 guyOpen = other;
             }

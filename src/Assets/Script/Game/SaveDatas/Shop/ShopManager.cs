@@ -37,8 +37,7 @@ namespace Calretro.Game.SaveDatas.Shop
 		
 		public bool IsCheckGun(string name)
 		{
-			var g = shop.document.weapons.guns.Find(x => x.name == name);
-			return g != null;
+			return shop.document.weapons.guns.Find(x => x.name == name) != null;
 		}
 		
 		public void SaveCollectedsGuns(string name)

@@ -21,8 +21,7 @@ namespace Calretro.Game.Behavior.Components.Decorators
 
 		public override ReturnCode Behave ()
 		{
-			var ret = this.behavior.Behave();
-			if(ret == ReturnCode.Failure)
+			if(this.behavior.Behave() == ReturnCode.Failure)
 			{
 				return ReturnCode.Success;
 			}

@@ -196,7 +196,7 @@ namespace Calretro.Game.Units.Bullets
 			}
 			
 			// RAYHIT
-			RaycastHit2D[] rayHits = Physics2D.CircleCastAll(overlapPosition, hitRay, (Vector2)Direction, CAST_DISTANCE, mask);
+			RaycastHit2D[] rayHits = Physics2D.CircleCastAll(overlapPosition, hitRay, Direction, CAST_DISTANCE, mask);
 			for (int i = 0, max = rayHits.Length; i < max; i++) {
 				if( rayHits[i].collider != null &&
 				   Vector2.Distance(overlapPosition, rayHits[i].point) <= (dSpeed.magnitude + hitRay * 2f) * 1.5f)
