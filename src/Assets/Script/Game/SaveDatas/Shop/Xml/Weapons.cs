@@ -64,28 +64,28 @@ namespace Calretro.Game.SaveDatas.Shop.Xml
 				return 0;
 			
 			if (name == GunsList.heavy.ToString() || name == "heavy_gun")
-				return 1;
+				return (int)GunsList.heavy;
 			
 			if (name == GunsList.laser.ToString() || name == "laser_gun")
-				return 2;
+				return (int)GunsList.laser;
 			
 			if (name == GunsList.mini.ToString() || name == "minigun_gun")
-				return 3;
+				return (int)GunsList.mini;
 			
 			if (name == GunsList.mortal.ToString() || name == "mortar_gun")
-				return 4;
+				return (int)GunsList.mortal;
 			
 			if (name == GunsList.rocket.ToString() || name == "rocket_gun")
-				return 5;
+				return (int)GunsList.rocket;
 			
 			if (name == GunsList.shoot.ToString() || name == "shoot_gun")
-				return 6;
+				return (int)GunsList.shoot;
 			
 			if (name == GunsList.uzi.ToString() || name == "uzi_gun")
-				return 7;
+				return (int)GunsList.uzi;
 			
 			if (name == GunsList.blaster.ToString() || name == "blaster_gun")
-				return 8;
+				return (int)GunsList.blaster;
 			
 			return 0;
 		}
