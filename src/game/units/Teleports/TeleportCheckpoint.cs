@@ -42,7 +42,7 @@ namespace Calretro.Game.Units.Teleports
                 return;
             }
 
-            OnResulection();
+            OnResurrection();
         }
 
         public static TeleportCheckpoint MakeCheckpoint(Vector2 toPosition, Vector2 cameraToPosition, string teleportName, string zone, BgMove[] bgs, int grenadeCurrentThrow)
@@ -107,7 +107,7 @@ namespace Calretro.Game.Units.Teleports
             }
         }
 
-        public void OnResulection()
+        public void OnResurrection()
         {
             var guy = GameObject.FindGameObjectsWithTag("Player");
             Guy currentGuy = null;
