@@ -134,7 +134,7 @@ namespace Calretro.Game.Inputs {
             set { _keyValue = (KeyCode)System.Enum.Parse(typeof(KeyCode), value); }
         }
 
-        public static bool IsKeyRight(KeyCode? key, bool enter = false)
+        public static bool IsKeyAllowed(KeyCode? key, bool enter = false)
         {
 
             if (!key.HasValue)

@@ -136,7 +136,7 @@ namespace Calretro.Game.Gui
         {
             while (true)
             {
-                if (PropertyKey.IsKeyRight(this.pressedKey, true) || this.IsSomeButtonPressed)
+                if (PropertyKey.IsKeyAllowed(this.pressedKey, true) || this.IsSomeButtonPressed)
                     if (this.isKeyActive)
                     {
                         this.state.SetState(this.StWaitForKey);
@@ -154,7 +154,7 @@ namespace Calretro.Game.Gui
                 var key = this.pressedKey;
                 if (key != null)
                 {
-                    if (PropertyKey.IsKeyRight(key, false))
+                    if (PropertyKey.IsKeyAllowed(key, false))
                     {
                         this.Check(key);
                         this.UnCheck();
